@@ -69,10 +69,13 @@ public static partial class Scenes
 
 	// ---- tiles, items and weapons ----
 
-	static GameObject TilePrefab(string name, bool solid)
+	// A tile with health is destructible: a DamageableObject that breaks after enough blows.
+	static GameObject TilePrefab(string name, bool solid, int health = 0)
 	{
 		GameObject go = EngineHost.CreatePrefab(name);
-		go.AddComponent<TileObject>().meshRenderers = new Renderer[] { go.AddComponent<MeshRenderer>() };
+		TileObject tile = health > 0 ? go.AddComponent<DamageableObject>() : go.AddComponent<TileObject>();
+		tile.meshRenderers = new Renderer[] { go.AddComponent<MeshRenderer>() };
+		if (tile is DamageableObject crate) crate.health = health;
 		if (solid)
 		{
 			go.layer = LayerWall;
@@ -235,6 +238,8 @@ public static partial class Scenes
 		GameObject enemyBullet = BulletPrefab("Enemy Bullet", (1 << LayerPlayer) | (1 << LayerWall));
 
 		Enemy1 chaser = NewEnemy<Enemy1>(list, "Ghoul", 10, 4, 5, 1, 3, 3);
+		chaser.canGetEnraged = true;
+		chaser.enragedDuration = 3;
 		ItemDropEffect drop = Effect<ItemDropEffect>();
 		drop.itemToSpawnArray = new[] { items["Ration"], items["Sword"] };
 		chaser.OnDeathEffects = new EnemyEffect[] { drop };
@@ -255,6 +260,8 @@ public static partial class Scenes
 		gunner.bulletPrefab = enemyBullet;
 		gunner.barrel = Barrel(gunner);
 		gunner.rangedDamage = 3;
+		gunner.canGetEnraged = true;
+		gunner.enragedDuration = 3;
 
 		EnemyType1 knight = NewEnemy<EnemyType1>(list, "Knight", 14, 5, 5, 2, 2, 5);
 		knight.spawnEnemiesOnDeath = true;
@@ -268,6 +275,7 @@ public static partial class Scenes
 		armoured.damageNeededToRemoveArmor = 5;
 		EnemyType4 flyer = NewEnemy<EnemyType4>(list, "Bat", 6, 3, 5, 0, 4, 3);
 		flyer.flyingPart = Obj("Wings", flyer.visualTransform).transform;
+		flyer.vampiric = true;
 		NewEnemy<EnemyType5>(list, "Row Walker", 10, 4, 5, 1, 3, 4);
 		NewEnemy<EnemyType6>(list, "Column Walker", 10, 4, 5, 1, 3, 4);
 
@@ -335,7 +343,7 @@ public static partial class Scenes
 		gm.normalMaterial = new Material(Shader.Find("Normal"));
 		gm.damageMaterial = new Material(Shader.Find("Damage"));
 		gm.criticalMaterial = new Material(Shader.Find("Critical"));
-		gm.blockingLayer = 1 << LayerEnemy;
+		gm.blockingLayer = (1 << LayerEnemy) | (1 << LayerWall);
 		gm.mainMenuMusic = Clip("menu");
 		gm.gameMusic = Clip("game");
 		gm.powerUpPOS = Clip("power_up");
@@ -351,7 +359,7 @@ public static partial class Scenes
 		theme.floorTiles = new[] { TileDef(TilePrefab("Floor", false)) };
 		theme.wallTiles = new[] { TileDef(TilePrefab("Wall", true)) };
 		theme.permanentObstacleTiles = new[] { TileDef(TilePrefab("Pillar", true)) };
-		theme.temporaryObstacleTiles = new[] { TileDef(TilePrefab("Crate", false)) };
+		theme.temporaryObstacleTiles = new[] { TileDef(TilePrefab("Crate", true, 6)) };
 		theme.entranceTile = TileDef(TilePrefab("Entrance", false));
 		theme.exitTile = TileDef(TilePrefab("Exit", false));
 		gm.dungeonThemes = new[] { theme };
@@ -367,8 +375,11 @@ public static partial class Scenes
 		board.scrollOfUpgrade = items["Scroll of Upgrade"];
 
 		enemyManager.enemies = enemies;
-		enemyManager.levelEnemyProbabilities = new[] { Level(0, 1, 9, 10, 3), Level(2, 4, 5, 6, 0), Level(7, 8, 1, 2, 3),
-			Level(0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10), Level(11) };
+		// One entry a level up to level 20: the Warlord alone on every fifth, the other kinds mixed between.
+		LevelEnemyProbability[] mixes = { Level(0, 1, 9, 10, 3), Level(2, 4, 5, 6, 0), Level(7, 8, 1, 2, 3),
+			Level(0, 1, 2, 3, 4, 5, 6, 7, 8, 9, 10) };
+		enemyManager.levelEnemyProbabilities = new LevelEnemyProbability[20];
+		for (int i = 0; i < 20; i++) enemyManager.levelEnemyProbabilities[i] = i % 5 == 4 ? Level(11) : mixes[i % 5];
 		itemManager.items = new List<Item>(items.Values).ToArray();
 
 		BuildGameUI(go.transform, gm, ui);
@@ -386,8 +397,8 @@ public static partial class Scenes
 	{
 		Transform hud = Ui("Canvas_Game", root).transform;
 		hud.gameObject.AddComponent<PRIVEVIO.CanvasScaler>().canvasTransform = (RectTransform)hud;
-		Txt("Text_Health", hud);
-		Sld("Slider_Health", hud, null);
+		ui.playerHealthMiniText = Txt("Text_Health", hud);
+		ui.playerHealthSlider = Sld("Slider_Health", hud, null);
 		Txt("Text_XP", hud);
 		Sld("Slider_XP", hud, null);
 		ui.scoreText = Txt("Text_Score", hud);
@@ -449,8 +460,6 @@ public static partial class Scenes
 		ui.playerStrength = Txt("Text_PlayerStrength", stats.transform);
 		ui.playerArmor = Txt("Text_Armor", stats.transform);
 		ui.playerDodge = Txt("Text_Dodge", stats.transform);
-		ui.playerHealthMiniText = Txt("Text_HealthMini", stats.transform);
-		ui.playerHealthSlider = Sld("Slider_HealthMini", stats.transform, null);
 		Btn("Button_CloseStats", stats.transform, () => ui.HideMsgPanel(-1));
 
 		GameObject keys = ui.msgPanels[2] = Ui("Panel_Keys", messages.transform, false);

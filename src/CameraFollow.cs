@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// Keeps the main camera at the offset it had from its target when first given one. The shake is
-/// CameraShake's: this moves the rest position that CameraShake jitters around.
+/// Keeps the main camera at its placement in the scene, which is its offset from a target at the
+/// origin, from the target it is given. The shake is CameraShake's: this moves the rest position
+/// that CameraShake jitters around.
 /// </summary>
 public class CameraFollow : CameraShake
 {
@@ -19,7 +20,7 @@ public class CameraFollow : CameraShake
 		t = target;
 		if (!initialized)
 		{
-			offset = camTransform.position - t.position;
+			offset = camTransform.position;
 			initialized = true;
 		}
 	}

@@ -16,7 +16,7 @@ public class Thief : PRIVEVIO.Enemy
 
         // A negative dot product means the two forwards point in roughly opposite directions.
         // Terror is set to 0, so it flees for this turn and drops back to -1 after one move.
-        if (Vector3.Dot(PRIVEVIO.Player.instance.transform.forward, transform.forward) < 0)
+        if (Vector3.Dot(PRIVEVIO.Player.instance.visualTransform.forward, visualTransform.forward) < 0)
         {
             inTerrorTurns = 0;
         }

@@ -316,9 +316,7 @@ public class ItemTests : Boot, IDisposable
 		Assert.True(ghoul.isVisible);
 		Give("Sword");
 		UseSlot(0, "Button_Throw");
-		// A click on a seen enemy goes to its own click handler, so the aim is taken as Player.Update takes it.
-		Player.instance.FindPathAStar(ghoul.gridPosition.x, ghoul.gridPosition.y);
-		host.Settle();
+		Run("click " + ghoul.gridPosition.x + " " + ghoul.gridPosition.y);
 		Assert.Empty(Items.inventory);
 		Assert.False(Player.instance.throwingPotion || Player.instance.hand1HasItem);
 		Assert.Contains("SWORD - Acc:", string.Join("|", Run("ui")));

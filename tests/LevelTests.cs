@@ -63,7 +63,7 @@ public class LevelTests : Boot
 	[Fact]
 	public void J07_LevelsAreGeneratedAndEveryFifthHoldsOnlyTheBoss()
 	{
-		StartRun(7);
+		StartRun(30); // a start-room coordinate once used up the boss's one placing
 		Assert.Equal(Here, Find(TileType.Entrance));
 		Assert.NotEqual(new Coord(-1, -1), Find(TileType.Exit));
 		Assert.Contains(Tiles(), c => Board.levelGrid[c.x, c.y] == TileType.Wall);
@@ -159,9 +159,21 @@ public class LevelTests : Boot
 	}
 
 	[Fact]
+	public void J12_ACrateBreaksUnderBlowsAndItsTileCanBeWalked()
+	{
+		StartRun(7);
+		int[,] d = Steps(Here, (x, y) => Walkable(x, y) || Board.interactablesGrid[x, y] == BoardManager.DamageableTypes.DESTRUCTABLE_OBJECT);
+		Coord crate = Tiles().Where(c => Board.interactablesGrid[c.x, c.y] == BoardManager.DamageableTypes.DESTRUCTABLE_OBJECT && d[c.x, c.y] > 0)
+			.OrderBy(c => d[c.x, c.y]).First();
+		for (int i = 0; i < 40 && Here != crate; i++) Run($"click {crate.x} {crate.y}");
+		Assert.Equal(crate, Here);
+		Assert.Equal(BoardManager.DamageableTypes.PLAYER, Board.interactablesGrid[crate.x, crate.y]);
+	}
+
+	[Fact]
 	public void GeneratedLevelsReachEveryFloorTileAndPutTheExitFarthest()
 	{
-		foreach (int seed in new[] { 1, 3, 7 })
+		foreach (int seed in new[] { 1, 3, 7, 168 })
 		{
 			StartRun(seed);
 			Coord entrance = Find(TileType.Entrance), exit = Find(TileType.Exit);

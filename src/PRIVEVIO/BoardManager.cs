@@ -783,8 +783,8 @@ namespace PRIVEVIO
             float lowestY = (aY < bY) ? Mathf.FloorToInt(aY) : Mathf.FloorToInt(bY);
 
             // The +1 makes the box include both end tiles.
-            float xBounds = Mathf.FloorToInt(Mathf.Abs(aX - bX)) + 1; //Add one unit to fill in the entire hallway chunk
-            float yBounds = Mathf.FloorToInt(Mathf.Abs(aY - bY)) + 1;
+            float xBounds = Mathf.FloorToInt((aX < bX) ? bX : aX) - lowestX + 1; //Add one unit to fill in the entire hallway chunk
+            float yBounds = Mathf.FloorToInt((aY < bY) ? bY : aY) - lowestY + 1;
 
             // Offset of half the size puts the box's corner at the transform position, matching
             // room colliders.
@@ -1069,6 +1069,7 @@ namespace PRIVEVIO
                     else
                     {
                         unOccupiedCoordsArray.Enqueue(p); //If we fail position checks, put the queue of available coordinates to access later
+                        i--; //and try again with the next coordinate
                     }
                 }
             }

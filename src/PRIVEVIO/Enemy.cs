@@ -355,7 +355,11 @@ namespace PRIVEVIO
             if (isVisible)
             {
                 Debug.Log("Clicked on enemy");
-                GameManager.instance.FindPathTo(gridPosition);
+                // While a throw is aimed, the enemy's tile is the throw target.
+                if (Player.instance.throwingPotion)
+                    Player.instance.FindPathAStar(gridPosition.x, gridPosition.y);
+                else
+                    GameManager.instance.FindPathTo(gridPosition);
             }
         }
 

@@ -707,6 +707,7 @@ namespace PRIVEVIO {
 						vy = (vy == 0) ? 0 : (int)Mathf.Sign(vy);
 						// Ranged shots only travel along a row or column.
 						if (vx == 0 || vy == 0) { //shoot an arrow
+							playerDist = fastAbs(position.x - Player.instance.gridPosition.x) + fastAbs(position.y - Player.instance.gridPosition.y); //in tiles
 							//plasma backpierce
 							if (Player.instance.hand1RangedWeapon.isPlasma) {
 								// Plasma range extends to the furthest enemy lying behind the

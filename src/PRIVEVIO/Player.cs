@@ -375,10 +375,9 @@ namespace PRIVEVIO
                 weaponStrength = hand1Item.item.weaponRequiredStrength - hand1Item.upgradeLevel;
                 if (weaponStrength > strength)
                 {
-                    // With too heavy a weapon, the rounded weaponAccuracy / 1.5^gap multiplies the
-                    // rolls, and this can reach 0. The averaging below then divides by zero, and
-                    // Random.Range(0, 0) returns 0.
-                    accuracyRolls = accuracyRolls * Mathf.RoundToInt(hand1Item.item.weaponAccuracy/Mathf.Pow(1.5f, weaponStrength - strength));
+                    // With too heavy a weapon, the rolls times weaponAccuracy are divided by 1.5
+                    // per missing point of strength, and the product is rounded.
+                    accuracyRolls = Mathf.RoundToInt(accuracyRolls * hand1Item.item.weaponAccuracy/Mathf.Pow(1.5f, weaponStrength - strength));
                     delay = hand1Item.item.delay * Mathf.Pow(1.2f, weaponStrength - strength);
                 }
                 else
@@ -739,7 +738,7 @@ namespace PRIVEVIO
                     delay = hand1Item.item.delay;
                     if (weaponStrength > strength)
                     {
-                        accuracyRolls = accuracyRolls * Mathf.RoundToInt(hand1Item.item.weaponAccuracy / Mathf.Pow(1.5f, weaponStrength - strength));
+                        accuracyRolls = Mathf.RoundToInt(accuracyRolls * hand1Item.item.weaponAccuracy / Mathf.Pow(1.5f, weaponStrength - strength));
                         delay = hand1Item.item.delay * Mathf.Pow(1.2f, weaponStrength - strength);
                     }
                     else

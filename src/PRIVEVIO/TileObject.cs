@@ -66,6 +66,15 @@ namespace PRIVEVIO
             }
         }
 
+        /// <summary>
+        /// Takes meshRenderers afresh from the object and its active children, so an item just put
+        /// in a hand takes its holder's damage flash, critical material and visibility.
+        /// </summary>
+        public void Initialize()
+        {
+            meshRenderers = GetComponentsInChildren<Renderer>();
+        }
+
         public void RemoveFromTileList()
         {
             GameManager.instance.tileObjectList.Remove(this);

@@ -352,12 +352,12 @@ namespace PRIVEVIO
             // If we are using a weapon
             if (Player.instance.hand1HasItem)
             {
-                int weaponRequiredStrength = Player.instance.hand1Item.item.weaponRequiredStrength;
+                int weaponRequiredStrength = Player.instance.hand1Item.item.weaponRequiredStrength - Player.instance.hand1Item.upgradeLevel;
                 // If the required str is more than our strength, the power of the weapon is going to be diluted 
                 if (weaponRequiredStrength > Player.instance.strength)
                 {
                     // This formula rapidly dilutes the power the weapon when our strength is lower than the requirement
-                    accuracy *= Mathf.RoundToInt(Player.instance.hand1Item.item.weaponAccuracy / Mathf.Pow(1.5f, weaponRequiredStrength - Player.instance.strength));
+                    accuracy = Mathf.RoundToInt(accuracy * Player.instance.hand1Item.item.weaponAccuracy / Mathf.Pow(1.5f, weaponRequiredStrength - Player.instance.strength));
                 }
                 else
                 {
@@ -379,9 +379,10 @@ namespace PRIVEVIO
                 // attackModifier.
                 attack += Mathf.RoundToInt(Player.instance.hand1Item.item.damage.y) + Player.instance.hand1Item.upgradeLevel;
                 // Add the difference between the weapon required str and our strength
-                if (Player.instance.strength > Player.instance.hand1Item.item.weaponRequiredStrength)
+                int weaponRequiredStrength = Player.instance.hand1Item.item.weaponRequiredStrength - Player.instance.hand1Item.upgradeLevel;
+                if (Player.instance.strength > weaponRequiredStrength)
                 {
-                    attack += Player.instance.strength - Player.instance.hand1Item.item.weaponRequiredStrength;
+                    attack += Player.instance.strength - weaponRequiredStrength;
                 }
             }
             playerAttack.text = Mathf.RoundToInt(attack * GameManager.instance.attackModifier).ToString();
