@@ -146,6 +146,7 @@ public class FightTests : Arena
 		second.Stun();
 		Assert.Contains("PISTOL - Acc:", string.Join("\n", Click(near)));
 		Assert.Equal(bullets - 1, pistol.bullets);
+		Assert.Equal(2 * 12f, hero.hand1RangedWeapon.distanceToTravel); // two tiles, not the squared distance
 		Assert.Equal(pistol.maxDurability - 1, pistol.durability);
 		Assert.Equal(p, hero.gridPosition);
 		Assert.True(first.healthSliderGO.activeSelf);

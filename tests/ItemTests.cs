@@ -137,6 +137,7 @@ public class ItemTests : Boot, IDisposable
 		Give("Potion of Healing");
 		UseSlot(0);
 		Assert.Equal(p.maxHealth, p.health);
+		Assert.Equal("HP:" + p.maxHealth, TextOf("Text_Health"));
 		int strength = p.strength;
 		Give("Potion of Strength");
 		UseSlot(0);
@@ -249,6 +250,15 @@ public class ItemTests : Boot, IDisposable
 		Run("press Button_Stats");
 		Assert.Equal("10", TextOf("Text_Accuracy"));
 		Assert.Equal(2, Items.inventory.Count);
+		Run("press Button_CloseStats");
+		InventoryItem rifle = Give("Plasma Rifle"); // needs 12 strength: 10 / 1.5^2 rounds to 4
+		UseSlot(2);
+		Run("press Button_Stats");
+		Assert.Equal("4", TextOf("Text_Accuracy"));
+		Run("press Button_CloseStats");
+		rifle.upgradeLevel = 2; // as two scrolls of upgrade: the requirement drops to 10
+		Run("press Button_Stats");
+		Assert.Equal("10", TextOf("Text_Accuracy"));
 	}
 
 	[Fact]
