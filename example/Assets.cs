@@ -359,7 +359,7 @@ public static partial class Scenes
 		theme.floorTiles = new[] { TileDef(TilePrefab("Floor", false)) };
 		theme.wallTiles = new[] { TileDef(TilePrefab("Wall", true)) };
 		theme.permanentObstacleTiles = new[] { TileDef(TilePrefab("Pillar", true)) };
-		theme.temporaryObstacleTiles = new[] { TileDef(TilePrefab("Crate", true, 6)) };
+		theme.temporaryObstacleTiles = new[] { TileDef(TilePrefab("Crate", true, 10)) };
 		theme.entranceTile = TileDef(TilePrefab("Entrance", false));
 		theme.exitTile = TileDef(TilePrefab("Exit", false));
 		gm.dungeonThemes = new[] { theme };
