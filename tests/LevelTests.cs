@@ -162,7 +162,7 @@ public class LevelTests : Boot
 	public void J12_ACrateBreaksUnderBlowsAndItsTileCanBeWalked()
 	{
 		StartRun(7);
-		int[,] d = Steps(Here, (x, y) => Walkable(x, y) || Board.interactablesGrid[x, y] == BoardManager.DamageableTypes.DESTRUCTABLE_OBJECT);
+		int[,] d = Steps(Here, Gm.canSeeThroughGridPosition); // crates included
 		Coord crate = Tiles().Where(c => Board.interactablesGrid[c.x, c.y] == BoardManager.DamageableTypes.DESTRUCTABLE_OBJECT && d[c.x, c.y] > 0)
 			.OrderBy(c => d[c.x, c.y]).First();
 		for (int i = 0; i < 40 && Here != crate; i++) Run($"click {crate.x} {crate.y}");
