@@ -83,6 +83,7 @@ public class PanelTests : Boot
 		StartRun();
 		Transform cam = Camera.main.transform, me = Player.instance.transform;
 		Vector3 offset = cam.position - me.position;
+		Assert.Equal(0f, offset.x); // over the player, as the scene places the camera for a target at the origin
 		Vector3 from = me.position;
 		Coord to = ReachableTile();
 		Run("click " + to.x + " " + to.y);
