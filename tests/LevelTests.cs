@@ -151,8 +151,10 @@ public class LevelTests : Boot
 		Assert.Equal(1, Gm.level);
 		Assert.Contains(Gm.uiManagerScript.infoTextArray, t => t.text == "Boss Enemy has sealed the exit.");
 		Gm.numberOfBossesAlive--; // as BossDeathEffect does
-		Coord off = FreeTile(c => Gm.lightmap[c.x, c.y] > 0, 1);
-		Run($"click {off.x} {off.y}", $"click {exit.x} {exit.y}");
+		Coord off = FreeTile(c => Gm.visitedTiles[c.x, c.y], 2); // a path that starts on the exit tile
+		Run("press Button_Menu", $"tap Minimap {off.x} {off.y}");
+		Assert.Equal(off, Here);
+		Run($"click {exit.x} {exit.y}");
 		Assert.Equal(2, Gm.level);
 		Assert.Equal("LEVEL 2", Gm.uiManagerScript.miniLevelNumberText.text);
 		Assert.Equal(Find(TileType.Entrance), Here);

@@ -756,8 +756,8 @@ namespace PRIVEVIO {
 								int newY = py + y;
 								if (newX > -1 && newY > -1 && newX < xLimit && newY < yLimit) {
 									// The exit tile is never stepped through as an intermediate
-									// tile, only as a destination.
-									if (instance.dijkstraPlayer[newX, newY] < mindist && instance.boardScript.levelGrid[newX, newY] != BoardManager.TileType.Exit) {
+									// tile, only as a destination or as the player's own tile.
+									if (instance.dijkstraPlayer[newX, newY] < mindist && (instance.boardScript.levelGrid[newX, newY] != BoardManager.TileType.Exit || instance.dijkstraPlayer[newX, newY] == 0)) {
 										mindist = instance.dijkstraPlayer[newX, newY];
 										dx = newX;
 										dy = newY;
