@@ -79,6 +79,9 @@ public class LevelTests : Boot
 		Assert.IsType<Boss1>(Assert.Single(Gm.enemies));
 		Assert.Equal(1, Gm.numberOfBossesAlive);
 		Assert.Equal(0, ItemsOnBoard);
+		Give("Scroll of Vengeance");
+		Run("press Button_Inventory", "tap Slot" + (Gm.itemManagerScript.inventory.Count - 1), "press Button_Use");
+		Assert.Equal(0, Gm.numberOfBossesAlive); // the scroll took the boss, so the exit is open
 	}
 
 	[Fact]

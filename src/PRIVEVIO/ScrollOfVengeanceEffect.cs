@@ -22,6 +22,8 @@ namespace PRIVEVIO
 
             // Finally remove all enemies from list.
             GameManager.instance.RemoveAllEnemies();
+            // The boss went with the rest, without its death effects, so no boss is left alive.
+            GameManager.instance.numberOfBossesAlive = 0;
 
             GameManager.instance.scrollOfVengeanceRead = true;
             GameManager.instance.uiManagerScript.AddInfoText("Your enemies on this level are decimated by an unseen force");
