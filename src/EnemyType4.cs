@@ -198,4 +198,12 @@ public class EnemyType4 : PRIVEVIO.Enemy
         return false;
 
     }
+
+    protected override void SetVisible()
+    {
+        base.SetVisible();
+        // While the wings are up, blows pass under the bat: the collider stays as its flight left it.
+        if (flyingPart.localPosition.y > 0f)
+            boxCollider3D.enabled = false;
+    }
 }

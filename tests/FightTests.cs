@@ -182,6 +182,7 @@ public class FightTests : Arena
 		Wait();
 		Assert.Equal(2, Dist(flyer.gridPosition, p));
 		Assert.Equal(6f, flyer.flyingPart.localPosition.y);
+		Assert.False(flyer.boxCollider3D.enabled); // seen in the air, blows pass under it
 		Kill(flyer);
 
 		Enemy row = Spawn(7, Near(2, c => c.y != p.y && c.x != p.x && Open(c.x - System.Math.Sign(c.x - p.x), c.y)));
