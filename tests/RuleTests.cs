@@ -121,6 +121,7 @@ public class RuleTests : Arena
 
 		ghoul.health = ghoul.maxHealth;
 		Assert.Equal(0, ghoul.Damage(0, 50, "Test"));
+		Assert.Equal("Dodge", UnityEngine.EngineHost.AllObjects(false).Select(go => go.GetComponent<UnityEngine.TextMesh>()).Last(t => t != null).text);
 		Assert.Equal(ghoul.maxHealth, ghoul.health);
 		ghoul.stunned = true;
 		ghoul.defense = 0;

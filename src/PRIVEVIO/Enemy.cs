@@ -207,17 +207,18 @@ namespace PRIVEVIO
                     GameManager.instance.uiManagerScript.AddInfoText(entityName + " was attacked by " + name);
                 }
 
-                if (damage == 0)
+                if (attackRoll > dodgeRoll && damage == 0)
                 {
                     tm.text = "Blocked";
                 }
-                else
+                else if (damage > 0)
                 {
                     // The shown amount is capped at the remaining health. Overkill is still
                     // subtracted in full below.
                     tm.text = "-" + (damage <= health ? damage : health);
                 }
-                tm.color = GameManager.instance.attackColor;
+                if (attackRoll > dodgeRoll)
+                    tm.color = GameManager.instance.attackColor;
 
                 health -= damage;
 
