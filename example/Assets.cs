@@ -287,7 +287,11 @@ public static partial class Scenes
 		spit.accuracy = 4;
 		goo.barrels = new[] { Barrel(goo) };
 		HighwayMonsterDamageEffect split = Effect<HighwayMonsterDamageEffect>();
-		split.enemyToSpawn = goo.gameObject;
+		// The split spawns a small goo with less health and no split of its own, kept out of the level tables.
+		Goo smallGoo = NewEnemy<Goo>(new List<GameObject>(), "Small Goo", 3, 2, 4, 0, 2, 1);
+		smallGoo.bullets = goo.bullets;
+		smallGoo.barrels = new[] { Barrel(smallGoo) };
+		split.enemyToSpawn = smallGoo.gameObject;
 		goo.OnDamageEffects = new EnemyEffect[] { split };
 
 		Thief thief = NewEnemy<Thief>(list, "Thief", 8, 3, 5, 1, 4, 4);

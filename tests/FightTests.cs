@@ -243,6 +243,7 @@ public class FightTests : Arena
 		Click(goo.gridPosition);
 		Run("wait 2");
 		Assert.True(gm.enemies.Count > count);
+		Assert.All(gm.enemies.Skip(count), e => Assert.Equal("Small Goo", e.entityName));
 		foreach (Enemy e in gm.enemies.Where(e => e is Goo).ToList())
 			Kill(e);
 
