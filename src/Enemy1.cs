@@ -78,8 +78,8 @@ public class Enemy1 : Enemy
             int N = int.MaxValue;
             int canSeePlayerMin = int.MaxValue;
             // When fleeing, the search flips to look for the highest distance instead of the
-            // lowest.
-            if (inTerrorTurns > -1 || haveStolenItem)//Sprint away from the player
+            // lowest; under the scroll of challenge fleeing enemies chase, so it does not flip.
+            if ((inTerrorTurns > -1 || haveStolenItem) && !GameManager.instance.scrollOfChallengeRead)//Sprint away from the player
             {
 
                 N = -int.MaxValue;

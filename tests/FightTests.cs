@@ -103,6 +103,7 @@ public class FightTests : Arena
 		Click(Near(1));
 		Assert.Equal(1, gm.numberOfTurnsCompleted);
 		Assert.NotEqual(before, gm.enemies.Select(e => e.gridPosition).ToList());
+		Assert.Equal(0, gm.numberOfEnemiesMoving); // unseen enemies moved without animation
 		List<string> shown = Click(Near(1));
 		Assert.Contains("Text_Info1: ENEMY SCOUTS REPORT IN.", shown);
 		Assert.Equal(1, gm.numberOfScoutingReportsCompleted);
@@ -214,6 +215,20 @@ public class FightTests : Arena
 		for (int i = 0; i < 20 && vampire.health == health; i++)
 			Wait();
 		Assert.True(vampire.health > health);
+		Kill(vampire);
+
+		Enemy knight = Spawn(3, Near(3, c => Open(c.x + 1, c.y) && Open(c.x - 1, c.y) && Open(c.x, c.y + 1) && Open(c.x, c.y - 1)));
+		Use("Scroll of Terror");
+		int fled = gm.dijkstraPlayer[knight.gridPosition.x, knight.gridPosition.y];
+		Assert.Equal(4, fled);
+		Wait();
+		Assert.True(gm.dijkstraPlayer[knight.gridPosition.x, knight.gridPosition.y] >= fled); // it does not step back toward the player
+		Kill(knight);
+
+		Enemy ghoul = Spawn(0, Near(3));
+		Use("Scroll of Challenge");
+		Use("Scroll of Terror");
+		Assert.Equal(1, gm.dijkstraPlayer[ghoul.gridPosition.x, ghoul.gridPosition.y]); // under the challenge the terrified chase
 	}
 
 	[Fact]

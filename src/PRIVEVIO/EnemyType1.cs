@@ -83,10 +83,11 @@ namespace PRIVEVIO
                                 // tiles hold int.MaxValue.
                                 int currentDist = GameManager.instance.dijkstraPlayer[xDir, yDir]; // Get dijkstta tile distance.
 
-                                // Add penalty for having recently been here to avoid "bumping" behavior.
+                                // Add penalty for having recently been here to avoid "bumping" behavior;
+                                // when fleeing the farthest tile wins, so the penalty lowers the distance.
                                 if (currentDist < int.MaxValue && xDir == prevPosition1.x && yDir == prevPosition1.y)
                                 {
-                                    currentDist += 5;
+                                    currentDist += (inTerrorTurns > -1) ? -5 : 5;
                                 }
 
                                 // Check if we're affected by scare scroll. If so, only care about the furthest away tile.

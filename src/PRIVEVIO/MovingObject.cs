@@ -246,8 +246,9 @@ namespace PRIVEVIO
                 //Directly set the position to nextpos-->  Can swap so not off grid
                 transform.position = nextpos;
 
-                // An unseen object skips the animation but still runs FinishedMove, so the counter
-                // and lighting stay in step with the moves that were animated.
+                // An unseen object skips the animation but still runs FinishedMove, so it counts
+                // itself as moving first and the counter and lighting stay in step.
+                GameManager.instance.numberOfEnemiesMoving++;
                 FinishedMove();
             }
         }
