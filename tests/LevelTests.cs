@@ -134,7 +134,7 @@ public class LevelTests : Boot
 		Assert.All(Tiles().Where(c => Board.levelGrid[c.x, c.y] != TileType.Empty), c => Assert.Equal(Gm.visitedTiles[c.x, c.y], tiles[c].activeSelf));
 		Assert.Equal(ui.startTileMinimapColor, tiles[Here].GetComponent<UnityEngine.UI.Image>().color);
 		Assert.All(Tiles().Where(c => Gm.visitedTiles[c.x, c.y] && Gm.itemsOnBoard[c.x, c.y] > 0), c => Assert.Equal(ui.itemMinimapColor, tiles[c].GetComponent<UnityEngine.UI.Image>().color));
-		Assert.Equal(Here.x * ui.minimapTileSize, map.GetChild(map.childCount - 1).localPosition.x);
+		Assert.Equal(tiles[Here].transform.localPosition, map.GetChild(map.childCount - 1).localPosition);
 		Coord target = FreeTile(c => Gm.visitedTiles[c.x, c.y], 6);
 		Run($"tap Minimap {target.x} {target.y}");
 		Assert.False(ui.msgCanvas.activeSelf);

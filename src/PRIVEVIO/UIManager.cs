@@ -481,7 +481,7 @@ namespace PRIVEVIO
             }
 
             // Move mini player sprite to current position
-            minimapPlayerTile.localPosition = new Vector3(Player.instance.gridPosition.x * minimapTileSize, (Player.instance.gridPosition.y + 1) * minimapTileSize, 0f);
+            minimapPlayerTile.localPosition = new Vector3(Player.instance.gridPosition.x * minimapTileSize, Player.instance.gridPosition.y * minimapTileSize, 0f);
         }
 
         /// <summary>
