@@ -95,6 +95,13 @@ namespace PRIVEVIO
 
                 ClearLevel();
 
+                // Colliders of an attempt that is retried are kept in this holder, so the next
+                // ClearLevel removes them.
+                if (dungeonParent == null)
+                {
+                    dungeonParent = new GameObject("Dungeon_Holder").transform;
+                }
+
                 roomList.Clear();
 
                 float meanWidth = 0f;
@@ -166,8 +173,12 @@ namespace PRIVEVIO
                                     // Weight is 1/distance: the unit vector is divided by the
                                     // magnitude again, so overlapping rooms whose centres are
                                     // close push apart harder. Two centres 2 units apart give a
-                                    // push of 0.5; 0.5 apart give 2. If both centres coincide the
-                                    // magnitude is zero and the vector becomes NaN.
+                                    // push of 0.5; 0.5 apart give 2. Rooms at the same position
+                                    // are pushed one unit apart along x, the lower index left.
+                                    if (normal == Vector3.zero)
+                                    {
+                                        normal = new Vector3(Mathf.Sign(i - j), 0f, 0f);
+                                    }
                                     normal = normal.normalized / normal.magnitude;
 
                                     totalNormal += new Vector2(normal.x, normal.y);
