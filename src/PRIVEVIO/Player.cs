@@ -400,12 +400,12 @@ namespace PRIVEVIO
 
             int k;
             // The attack roll is the average of accuracyRolls uniform draws from 0 to attackRange.
-            // More rolls pull the result toward the middle of the range.
+            // More rolls pull the result toward the middle of the range; no rolls give 0.
             for (k = 0; k < accuracyRolls; k++)
             {
                 attackRoll += UnityEngine.Random.Range(0, attackRange + 1);
             }
-            attackRoll = Mathf.RoundToInt((float)attackRoll / (float)accuracyRolls);
+            attackRoll = Mathf.RoundToInt((float)attackRoll / (float)Mathf.Max(accuracyRolls, 1));
             SoundManager.instance.RandomizeSfx(1f, audioAttack1, audioAttack2);
 
             attackRoll = Mathf.RoundToInt(attackRoll * GameManager.instance.attackModifier);
@@ -693,7 +693,7 @@ namespace PRIVEVIO
 
         private void OnDestroy()
         {
-            if (instance != null)
+            if (instance == this)
             {
                 instance = null;
             }

@@ -8,6 +8,7 @@ namespace UnityEngine
 		public const float PI = (float)Math.PI;
 
 		public static int Abs(int value) => Math.Abs(value);
+		public static int Max(int a, int b) => Math.Max(a, b);
 		public static float Abs(float f) => Math.Abs(f);
 		public static float Sign(float f) => f >= 0f ? 1f : -1f;
 		public static float Sin(float f) => (float)Math.Sin(f);
