@@ -147,7 +147,7 @@ namespace PRIVEVIO
         // Adds the provided item to the inventory. Returns a bool stating whether all goes well.
         public bool AddItemToInventory(Item item)
         {
-            if (inventory.Count < NUM_ITEMS_IN_INVENTORY)
+            if (inventory.Count < NUM_ITEMS_IN_INVENTORY || (item.type == ItemTypes.WEAPON && item.ranged && inventory.Exists(x => x.item == item)))
             {
                 if (item.type == ItemTypes.WEAPON && item.ranged)
                 {
