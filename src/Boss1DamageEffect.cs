@@ -32,7 +32,7 @@ public class Boss1DamageEffect : EnemyEffect
                             int y1 = gridPosition.y + j;
                             if (x1 > -1 && y1 > -1 && x1 < GameManager.instance.boardScript.xSize && y1 < GameManager.instance.boardScript.ySize)
                             {
-                                if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Default &&
+                                if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Empty &&
                                     GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Wall &&
                                     GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.PermanentObstacle &&
                                     GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)
@@ -69,7 +69,7 @@ public class Boss1DamageEffect : EnemyEffect
                         int y1 = gridPosition.y + (j * 4);
                         if (x1 > -1 && y1 > -1 && x1 < GameManager.instance.boardScript.xSize && y1 < GameManager.instance.boardScript.ySize)
                         {
-                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Default &&
+                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Empty &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Wall &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.PermanentObstacle &&
                                 GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)

@@ -36,7 +36,7 @@ public class Enemy1 : Enemy
                         {
                             // A tile can be entered if it is not empty space, wall or a permanent
                             // obstacle, and nothing damageable stands on it.
-                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Default &&
+                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Empty &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Wall &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.PermanentObstacle &&
                                 GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)
@@ -95,7 +95,7 @@ public class Enemy1 : Enemy
                         int y1 = gridPosition.y + j;
                         if (x1 > -1 && y1 > -1 && x1 < GameManager.instance.boardScript.xSize && y1 < GameManager.instance.boardScript.ySize)
                         {
-                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Default &&
+                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Empty &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.PermanentObstacle &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Wall &&
                                 GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)
@@ -161,7 +161,7 @@ public class Enemy1 : Enemy
                         int y1 = gridPosition.y + j;
                         if (x1 > -1 && y1 > -1 && x1 < GameManager.instance.boardScript.xSize && y1 < GameManager.instance.boardScript.ySize)
                         {
-                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Default &&
+                            if (GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Empty &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.PermanentObstacle &&
                                 GameManager.instance.boardScript.levelGrid[x1, y1] != BoardManager.TileType.Wall &&
                                 GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)

@@ -79,7 +79,7 @@ public class EnemyType4 : PRIVEVIO.Enemy
 
                         // No bounds check here, so the grid must have a border around any tile the
                         // enemy can stand on.
-                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
@@ -121,7 +121,7 @@ public class EnemyType4 : PRIVEVIO.Enemy
                         int posI = gridPosition.x + i;
                         int posJ = gridPosition.y + j;
                         if ((posI > -1 && posJ > -1) && (posI < GameManager.instance.boardScript.xSize && posJ < GameManager.instance.boardScript.ySize)
-                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL))

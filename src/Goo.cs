@@ -51,7 +51,7 @@ public class Goo : PRIVEVIO.Enemy
 
                             // Unchecked grid access. This relies on a border of tiles around the
                             // enemy.
-                            if (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Void
+                            if (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Empty
                                 && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.PermanentObstacle
                                 && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Wall
                                 && PRIVEVIO.GameManager.instance.boardScript.interactablesGrid[posI, posJ] == PRIVEVIO.BoardManager.DamageableTypes.NULL)
@@ -108,7 +108,7 @@ public class Goo : PRIVEVIO.Enemy
                         int posI = gridPosition.x + i;
                         int posJ = gridPosition.y + j;
                         if ((posI > -1 && posJ > -1) && (posI < PRIVEVIO.GameManager.instance.boardScript.xSize && posJ < PRIVEVIO.GameManager.instance.boardScript.ySize)
-                            && (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Void
+                            && (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Empty
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.PermanentObstacle
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Wall
                             && PRIVEVIO.GameManager.instance.boardScript.interactablesGrid[posI, posJ] == PRIVEVIO.BoardManager.DamageableTypes.NULL))

@@ -49,7 +49,7 @@ public class Thief : PRIVEVIO.Enemy
                         int posJ = gridPosition.y + j;
 
                         // Indexing is not bounds-checked in this branch.
-                        if (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Void
+                        if (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Empty
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.PermanentObstacle
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Wall
                             && PRIVEVIO.GameManager.instance.boardScript.interactablesGrid[posI, posJ] == PRIVEVIO.BoardManager.DamageableTypes.NULL)
@@ -91,7 +91,7 @@ public class Thief : PRIVEVIO.Enemy
                         int posI = gridPosition.x + i;
                         int posJ = gridPosition.y + j;
                         if ((posI > -1 && posJ > -1) && (posI < PRIVEVIO.GameManager.instance.boardScript.xSize && posJ < PRIVEVIO.GameManager.instance.boardScript.ySize)
-                            && (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Void
+                            && (PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Empty
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.PermanentObstacle
                             && PRIVEVIO.GameManager.instance.boardScript.levelGrid[posI, posJ] != PRIVEVIO.BoardManager.TileType.Wall
                             && PRIVEVIO.GameManager.instance.boardScript.interactablesGrid[posI, posJ] == PRIVEVIO.BoardManager.DamageableTypes.NULL))

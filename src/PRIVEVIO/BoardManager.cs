@@ -66,13 +66,13 @@ namespace PRIVEVIO
         //The different types of tiles to place in the game
         public enum TileType
         {
-            Empty, MainRoom, MainRoomObstacle, HallwayRoom, HallwayRoomObstacle, Hallway, Wall, Entrance, Exit, PermanentObstacle, NULL = Empty, Void = Empty, Default = Empty, Grass = Empty
+            Empty, MainRoom, MainRoomObstacle, HallwayRoom, HallwayRoomObstacle, Hallway, Wall, Entrance, Exit, PermanentObstacle
         }
 
         //The different types of interactable objects in the game
         public enum DamageableTypes
         {
-            NULL, PLAYER, ENEMY, DESTRUCTABLE_OBJECT, EMPTY = NULL
+            NULL, PLAYER, ENEMY, DESTRUCTABLE_OBJECT
         }
 
         Queue<Coord> shuffledTileCoords; //A queue of the shuffled coordinates of the tiles of the whole map

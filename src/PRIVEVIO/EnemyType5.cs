@@ -51,7 +51,7 @@ namespace PRIVEVIO
 
                         // No bounds check in this branch. It relies on a non-walkable border
                         // around the enemy's tile.
-                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
@@ -92,7 +92,7 @@ namespace PRIVEVIO
                         int posI = gridPosition.x + i;
                         int posJ = gridPosition.y + j;
                         if ((posI > -1 && posJ > -1) && (posI < GameManager.instance.boardScript.xSize && posJ < GameManager.instance.boardScript.ySize)
-                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL))

@@ -52,7 +52,7 @@ namespace PRIVEVIO
                         int posJ = gridPosition.y + i;
 
                         // Unchecked indexing. The tile above and below must be inside the grid.
-                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
@@ -93,7 +93,7 @@ namespace PRIVEVIO
                         int posI = gridPosition.x + j;
                         int posJ = gridPosition.y + i;
                         if ((posI > -1 && posJ > -1) && (posI < GameManager.instance.boardScript.xSize && posJ < GameManager.instance.boardScript.ySize)
-                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Void
+                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
                             && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL))

@@ -995,7 +995,7 @@ namespace PRIVEVIO {
 						if (boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
 							&& boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
 							&& boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
-							&& boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.EMPTY
+							&& boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL
 							&& lightmap[x, y] <= 0) {
 							spawnPositions.Add(new Coord(x, y));
 						}

@@ -162,13 +162,13 @@ namespace PRIVEVIO
 
             //Get coords of slot in direction of movement ...
             if (newXCoord > -1 && newYCoord > -1 && newXCoord < GameManager.instance.boardScript.xSize && newYCoord < GameManager.instance.boardScript.ySize //if on the board
-                && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.NULL // if these isn't a wall object there
+                && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.Empty // if these isn't a wall object there
                 && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.PermanentObstacle //if pf
                 && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.Wall //not wall
                 && GameManager.instance.boardScript.interactablesGrid[newXCoord, newYCoord] == BoardManager.DamageableTypes.NULL)// if space is empty
                 canMove = true;
             else if (newXCoord > -1 && newYCoord > -1 && newXCoord < GameManager.instance.boardScript.xSize && newYCoord < GameManager.instance.boardScript.ySize //if on the board
-                && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.NULL // if these isn't a wall object there
+                && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.Empty // if these isn't a wall object there
                 && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.PermanentObstacle //if pf
                 && GameManager.instance.boardScript.levelGrid[newXCoord, newYCoord] != BoardManager.TileType.Wall //not wall
                 && GameManager.instance.boardScript.interactablesGrid[newXCoord, newYCoord] != BoardManager.DamageableTypes.NULL)// if space isn't empty

@@ -68,7 +68,7 @@ namespace PRIVEVIO
         public GameObject minimap_GroundTilePrefab;
         public GameObject minimap_PlayerTilePrefab;
         /// <summary>
-        /// One entry per board cell, sized xSize by ySize in SetupMinimap. Cells of Grass stay
+        /// One entry per board cell, sized xSize by ySize in SetupMinimap. Empty cells stay
         /// null, and UpdateMinimap skips them on the same test.
         /// </summary>
         private GameObject[,] minimap;
@@ -437,7 +437,7 @@ namespace PRIVEVIO
             {
                 for (int y = 0; y < ySize; y++)
                 {
-                    if (GameManager.instance.boardScript.levelGrid[x,y] != BoardManager.TileType.Grass) //If there a tile in board at location
+                    if (GameManager.instance.boardScript.levelGrid[x,y] != BoardManager.TileType.Empty) //If there a tile in board at location
                     {
                         // If we have visites this tile
                         if (GameManager.instance.visitedTiles[x, y])
@@ -529,7 +529,7 @@ namespace PRIVEVIO
             {
                 for (int y = 0; y < ySize; y ++)
                 {
-                    if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Grass) //If there a tile in board at location
+                    if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty) //If there a tile in board at location
                     {
                         // If this is the player's transform
                         if (GameManager.instance.boardScript.levelGrid[x, y] == BoardManager.TileType.Entrance)
