@@ -13,7 +13,7 @@ public class Enemy1 : Enemy
         int x = 0;
         int y = 0;
         // Squared grid distance, so 1 means orthogonally adjacent to the player.
-        int canSeePlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+        int canSeePlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
         bool madeDecision = false;
 
         //Get a count of possible tiles
@@ -129,13 +129,13 @@ public class Enemy1 : Enemy
                                 if (dijkstraValue < N)
                                 {
                                     N = dijkstraValue;
-                                    canSeePlayerMin = IntSqrDistanceToPlayer(x1, y1);
+                                    canSeePlayerMin = IntDistanceToPlayer(x1, y1);
                                     x = i;
                                     y = j;
                                 }
                                 else if (dijkstraValue == N)
                                 {
-                                    int dijkstraDistance = IntSqrDistanceToPlayer(x1, y1);
+                                    int dijkstraDistance = IntDistanceToPlayer(x1, y1);
                                     if (dijkstraDistance < canSeePlayerMin)
                                     {
                                         canSeePlayerMin = dijkstraDistance;

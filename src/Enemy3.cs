@@ -15,7 +15,7 @@ public class Enemy3 : Enemy
         int x = 0;
         int y = 0;
         // Squared grid distance; 1 means adjacent.
-        int canSeePlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+        int canSeePlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
         bool madeDecision = false;
 
         int totalCanMoveToTiles = 0;
@@ -148,13 +148,13 @@ public class Enemy3 : Enemy
                                     if (dijkstraValue < N)
                                     {
                                         N = dijkstraValue;
-                                        canSeePlayerMin = IntSqrDistanceToPlayer(x1, y1);
+                                        canSeePlayerMin = IntDistanceToPlayer(x1, y1);
                                         x = i;
                                         y = j;
                                     }
                                     else if (dijkstraValue == N)
                                     {
-                                        int dijkstraDistance = IntSqrDistanceToPlayer(x1, y1);
+                                        int dijkstraDistance = IntDistanceToPlayer(x1, y1);
                                         if (dijkstraDistance < canSeePlayerMin)
                                         {
                                             canSeePlayerMin = dijkstraDistance;
@@ -225,8 +225,8 @@ public class Enemy3 : Enemy
         newAttack.transform.position = barrel.position;
         // Fires along the barrel's facing, so the turn made before the Invoke sets the aim.
         newAttack.transform.rotation = barrel.rotation;
-        // Squared grid distance times 12, at 50 per second; two tiles away gives 4 times 12 over
-        // 50, or 0.96 seconds.
-        GameManager.instance.enemyRangedAttackDelay = (IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y) * 12) / 50f;
+        // Grid distance times 12, at 50 per second; two tiles away gives 2 times 12 over 50, or
+        // 0.48 seconds.
+        GameManager.instance.enemyRangedAttackDelay = (IntDistanceToPlayer(gridPosition.x, gridPosition.y) * 12) / 50f;
     }
 }

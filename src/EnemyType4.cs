@@ -27,9 +27,9 @@ public class EnemyType4 : PRIVEVIO.Enemy
         int horizontalDir = 0;
         int verticalDir = 0;
 
-        // IntSqrDistanceToPlayer returns |dx|+|dy|, so 1 means the player is orthogonally
+        // IntDistanceToPlayer returns |dx|+|dy|, so 1 means the player is orthogonally
         // adjacent.
-        int distToPlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+        int distToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
         bool dirSelected = false;
         // Strikes only on a grounded turn (turnIndex divisible by 3). On other turns an adjacent
@@ -85,7 +85,7 @@ public class EnemyType4 : PRIVEVIO.Enemy
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
                         {
                             dirSelected = true;
-                            int posDistanceToPlayer = IntSqrDistanceToPlayer(posI, posJ);
+                            int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                             if (inTerrorTurns > -1)
                             {
                                 if (posDistanceToPlayer > distance)

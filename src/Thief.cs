@@ -10,7 +10,7 @@ public class Thief : PRIVEVIO.Enemy
         int horizontalDir = 0;
         int verticalDir = 0;
 
-        int distToPlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+        int distToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
         bool dirSelected = false;
 
@@ -55,7 +55,7 @@ public class Thief : PRIVEVIO.Enemy
                             && PRIVEVIO.GameManager.instance.boardScript.interactablesGrid[posI, posJ] == PRIVEVIO.BoardManager.DamageableTypes.NULL)
                         {
                             dirSelected = true;
-                            int posDistanceToPlayer = IntSqrDistanceToPlayer(posI, posJ);
+                            int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                             if (inTerrorTurns > -1)
                             {
                                 if (posDistanceToPlayer > distance)

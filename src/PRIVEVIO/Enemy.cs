@@ -154,9 +154,9 @@ namespace PRIVEVIO
             energyBalance += attackEnergy;
         }
 		/// <summary>
-		/// Returns the Manhattan distance |dx|+|dy|, not a squared Euclidean distance.
+		/// Returns the Manhattan distance |dx|+|dy|.
 		/// </summary>
-		protected int IntSqrDistanceToPlayer(int gridX, int gridY)
+		protected int IntDistanceToPlayer(int gridX, int gridY)
 		{
 			int xAbs = GameManager.fastAbs(gridX - Player.instance.gridPosition.x);
 			int yAbs = GameManager.fastAbs(gridY - Player.instance.gridPosition.y);
@@ -348,7 +348,7 @@ namespace PRIVEVIO
 		{
 			// Range is compared unsquared here, while the move code compares against
 			// playerSensingRange squared.
-			return (IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y) <= playerSensingRange || GameManager.instance.scrollOfChallengeRead || isVisible);
+			return (IntDistanceToPlayer(gridPosition.x, gridPosition.y) <= playerSensingRange || GameManager.instance.scrollOfChallengeRead || isVisible);
 		}
 
         public void OnPointerClick(PointerEventData eventData)

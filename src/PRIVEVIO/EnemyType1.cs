@@ -25,14 +25,14 @@ namespace PRIVEVIO
             int _xDir = 0;
             int _yDir = 0;
 
-            // Squared distance 1 means orthogonally adjacent; diagonal neighbours give 2 and do
+            // Distance 1 means orthogonally adjacent; diagonal neighbours give 2 and do
             // not trigger an attack.
-            int distanceToPlayerSquared = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+            int distanceToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
             bool hasMoved = false;
 
             // If enemy is adjacent to player, use cast to do an attack.
-            if (distanceToPlayerSquared == 1)
+            if (distanceToPlayer == 1)
             {
                 // Both deltas are in -1..1 with exactly one non-zero, matching the four facing
                 // directions.
@@ -44,12 +44,12 @@ namespace PRIVEVIO
                 // Set rotationOffset.
                 visualTransform.localRotation = Quaternion.Euler(0, 90 * _xDir + (90 - 90 * _yDir) * (_yDir * _yDir) + rotationOffset, 0);
             }
-            else if (distanceToPlayerSquared <= playerSensingRange * playerSensingRange || GameManager.instance.scrollOfChallengeRead || isVisible == true) //If player is close or is under scroll challenge effect, check for an path to the player.
+            else if (distanceToPlayer <= playerSensingRange * playerSensingRange || GameManager.instance.scrollOfChallengeRead || isVisible == true) //If player is close or is under scroll challenge effect, check for an path to the player.
             {
                 // Starts at int.MaxValue so any reachable tile beats it; if it stays there no tile
                 // had a path.
                 int dist = int.MaxValue;
-                int smallestSqrDist = int.MaxValue;
+                int smallestPlayerDist = int.MaxValue;
 
                 if (inTerrorTurns > -1) // If affected by scare scroll, just calculate the dist for the move that takes the enemy furthest away.
                 {
@@ -104,18 +104,18 @@ namespace PRIVEVIO
                                 else if (currentDist < dist)
                                 {
                                     dist = currentDist;
-                                    smallestSqrDist = IntSqrDistanceToPlayer(xDir, yDir);
+                                    smallestPlayerDist = IntDistanceToPlayer(xDir, yDir);
 
                                     _xDir = i;
                                     _yDir = j;
                                 }
                                 else if (currentDist == dist)
                                 {
-                                    int sqrDist = IntSqrDistanceToPlayer(xDir, yDir);
+                                    int playerDist = IntDistanceToPlayer(xDir, yDir);
 
-                                    if (sqrDist < smallestSqrDist)
+                                    if (playerDist < smallestPlayerDist)
                                     {
-                                        smallestSqrDist = sqrDist;
+                                        smallestPlayerDist = playerDist;
 
                                         _xDir = i;
                                         _yDir = j;

@@ -27,12 +27,12 @@ namespace PRIVEVIO
             int _xDir = 0;
             int _yDir = 0;
 
-            int distanceToPlayerSquared = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+            int distanceToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
             bool hasMoved = false;
 
             // If enemy 2 is adjacent player and pointing in the right direction, cast to do an attack.
-            if (distanceToPlayerSquared == 1)
+            if (distanceToPlayer == 1)
             {
                 _xDir = Player.instance.gridPosition.x - gridPosition.x;
                 _yDir = Player.instance.gridPosition.y - gridPosition.y;
@@ -56,15 +56,15 @@ namespace PRIVEVIO
                 prevXDir = _xDir;
                 prevYDir = _yDir;
             }
-            else if (distanceToPlayerSquared <= playerSensingRange * playerSensingRange || GameManager.instance.scrollOfChallengeRead) //If player is close or is under scroll challenge effect, check for an path to the player.
+            else if (distanceToPlayer <= playerSensingRange * playerSensingRange || GameManager.instance.scrollOfChallengeRead) //If player is close or is under scroll challenge effect, check for an path to the player.
             {
-                // Here the choice uses straight-line squared distance, not the Dijkstra map, so
+                // Here the choice uses the grid distance to the player, not the Dijkstra map, so
                 // walls can trap it.
-                int sqrDist = int.MaxValue;
+                int bestDist = int.MaxValue;
 
                 if (inTerrorTurns > -1) // If affected by scare scroll, just calculate the dist for the move that takes the enemy furthest away.
                 {
-                    sqrDist = -int.MaxValue;
+                    bestDist = -int.MaxValue;
                 }
 
                 // Evaluate all tiles that enemy can go to to get to player and
@@ -86,22 +86,22 @@ namespace PRIVEVIO
                             {
                                 hasMoved = true;
 
-                                int currentSqrDist = IntSqrDistanceToPlayer(xDir, yDir);
+                                int currentDist = IntDistanceToPlayer(xDir, yDir);
 
                                 // Check if we're affected by scare scroll. If so, only care about the furthest away tile.
                                 if (inTerrorTurns > -1)
                                 {
-                                    if (currentSqrDist > sqrDist)
+                                    if (currentDist > bestDist)
                                     {
-                                        sqrDist = currentSqrDist;
+                                        bestDist = currentDist;
 
                                         _xDir = i;
                                         _yDir = j;
                                     }
                                 }
-                                else if (currentSqrDist < sqrDist)
+                                else if (currentDist < bestDist)
                                 {
-                                    sqrDist = currentSqrDist;
+                                    bestDist = currentDist;
 
                                     _xDir = i;
                                     _yDir = j;

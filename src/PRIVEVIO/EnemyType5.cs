@@ -16,7 +16,7 @@ namespace PRIVEVIO
             int horizontalDir = 0;
             int verticalDir = 0;
 
-            int distToPlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+            int distToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
             bool dirSelected = false;
             // Orthogonally adjacent, because the distance is the |dx|+|dy| sum.
@@ -57,7 +57,7 @@ namespace PRIVEVIO
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
                         {
                             dirSelected = true;
-                            int posDistanceToPlayer = IntSqrDistanceToPlayer(posI, posJ);
+                            int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                             if(inTerrorTurns > -1)
                             {
                                 if (posDistanceToPlayer > distance)

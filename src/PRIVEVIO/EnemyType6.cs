@@ -17,7 +17,7 @@ namespace PRIVEVIO
             int horizontalDir = 0;
             int verticalDir = 0;
 
-            int distToPlayer = IntSqrDistanceToPlayer(gridPosition.x, gridPosition.y);
+            int distToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
 
             bool dirSelected = false;
             // |dx|+|dy| == 1 means the player is in one of the four orthogonal neighbours.
@@ -58,7 +58,7 @@ namespace PRIVEVIO
                             && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
                         {
                             dirSelected = true;
-                            int posDistanceToPlayer = IntSqrDistanceToPlayer(posI, posJ);
+                            int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                             if (inTerrorTurns > -1)
                             {
                                 if (posDistanceToPlayer > distance)
