@@ -372,31 +372,31 @@ namespace PRIVEVIO
                 //Create hallways between all the main rooms in the minimum spanning tree
                 for (int i = 0; i < minimumSpanningTree.Count; i++)
                 {
-                    Room colA = roomList[minimumSpanningTree[i].vertexA];
-                    Room colB = roomList[minimumSpanningTree[i].vertexB];
+                    Room roomA = roomList[minimumSpanningTree[i].vertexA];
+                    Room roomB = roomList[minimumSpanningTree[i].vertexB];
 
-                    Vector3 colAMidPoint = colA.GetMidPoint();
-                    Vector3 colBMidPoint = colB.GetMidPoint();
-                    Vector3 centerMidPoints = (colAMidPoint + colBMidPoint) * 0.5f;
+                    Vector3 roomAMidPoint = roomA.GetMidPoint();
+                    Vector3 roomBMidPoint = roomB.GetMidPoint();
+                    Vector3 centerMidPoints = (roomAMidPoint + roomBMidPoint) * 0.5f;
                     centerMidPoints.x = Mathf.RoundToInt(centerMidPoints.x);
                     centerMidPoints.y = Mathf.RoundToInt(centerMidPoints.y);
 
-                    // Despite the names, topLeft holds the left edge and top side, and topRight
-                    // holds the right edge and bottom side (position is the bottom-left corner).
-                    Vector2 topLeftA = new Vector2(colA.position.x, colA.position.y + colA.breadth);
-                    Vector2 topRightA = new Vector2(colA.position.x + colA.width, colA.position.y);
-                    Vector2 topLeftB = new Vector2(colB.position.x, colB.position.y + colB.breadth);
-                    Vector2 topRightB = new Vector2(colB.position.x + colB.width, colB.position.y);
+                    // topLeft holds the left edge and top side, and bottomRight holds the right
+                    // edge and bottom side (position is the bottom-left corner).
+                    Vector2 topLeftA = new Vector2(roomA.position.x, roomA.position.y + roomA.breadth);
+                    Vector2 bottomRightA = new Vector2(roomA.position.x + roomA.width, roomA.position.y);
+                    Vector2 topLeftB = new Vector2(roomB.position.x, roomB.position.y + roomB.breadth);
+                    Vector2 bottomRightB = new Vector2(roomB.position.x + roomB.width, roomB.position.y);
 
                     //Check whether a vertical hallway is sufficient to connect both main rooms
-                    if (topLeftA.x < centerMidPoints.x && topRightA.x > centerMidPoints.x && topLeftB.x < centerMidPoints.x && topRightB.x > centerMidPoints.x)
+                    if (topLeftA.x < centerMidPoints.x && bottomRightA.x > centerMidPoints.x && topLeftB.x < centerMidPoints.x && bottomRightB.x > centerMidPoints.x)
                     {
-                        hallwayColliders.Add(CreateHallways(centerMidPoints.x, colAMidPoint.y, centerMidPoints.x, colBMidPoint.y));
+                        hallwayColliders.Add(CreateHallways(centerMidPoints.x, roomAMidPoint.y, centerMidPoints.x, roomBMidPoint.y));
                     }
                     //Check whether a horizontal hallway is sufficient to connect both main rooms
-                    else if (topLeftA.y > centerMidPoints.y && topRightA.y < centerMidPoints.y && topLeftB.y > centerMidPoints.y && topRightB.y < centerMidPoints.y)
+                    else if (topLeftA.y > centerMidPoints.y && bottomRightA.y < centerMidPoints.y && topLeftB.y > centerMidPoints.y && bottomRightB.y < centerMidPoints.y)
                     {
-                        hallwayColliders.Add(CreateHallways(colAMidPoint.x, centerMidPoints.y, colBMidPoint.x, centerMidPoints.y));
+                        hallwayColliders.Add(CreateHallways(roomAMidPoint.x, centerMidPoints.y, roomBMidPoint.x, centerMidPoints.y));
                     }
                     //We need becond a straight horizontal and vertical hallway to connect both main rooms
                     else
@@ -406,13 +406,13 @@ namespace PRIVEVIO
                         {
                             // The two segments form an L that meets at the corner (A.x, B.y); the
                             // other branch uses the corner (B.x, A.y).
-                            hallwayColliders.Add(CreateHallways(colAMidPoint.x, colAMidPoint.y, colAMidPoint.x, colBMidPoint.y));
-                            hallwayColliders.Add(CreateHallways(colBMidPoint.x, colBMidPoint.y, colAMidPoint.x, colBMidPoint.y));
+                            hallwayColliders.Add(CreateHallways(roomAMidPoint.x, roomAMidPoint.y, roomAMidPoint.x, roomBMidPoint.y));
+                            hallwayColliders.Add(CreateHallways(roomBMidPoint.x, roomBMidPoint.y, roomAMidPoint.x, roomBMidPoint.y));
                         }
                         else
                         {
-                            hallwayColliders.Add(CreateHallways(colBMidPoint.x, colBMidPoint.y, colBMidPoint.x, colAMidPoint.y));
-                            hallwayColliders.Add(CreateHallways(colAMidPoint.x, colAMidPoint.y, colBMidPoint.x, colAMidPoint.y));
+                            hallwayColliders.Add(CreateHallways(roomBMidPoint.x, roomBMidPoint.y, roomBMidPoint.x, roomAMidPoint.y));
+                            hallwayColliders.Add(CreateHallways(roomAMidPoint.x, roomAMidPoint.y, roomBMidPoint.x, roomAMidPoint.y));
                         }
                     }
                 }
@@ -743,7 +743,7 @@ namespace PRIVEVIO
                             int dLength = GameManager.instance.dijkstraPlayer[xExit, yExit];
 
                             // Rooms not reachable from the entrance are skipped as exits.
-                            if (dLength < 100000)
+                            if (dLength < GameManager.DMAX)
                             {
                                 if (dLength > maxDLength)
                                 {
@@ -787,8 +787,8 @@ namespace PRIVEVIO
         /// </summary>
         private BoxCollider2D CreateHallways(float aX, float aY, float bX, float bY)
         {
-            GameObject col = new GameObject("Hallway");
-            BoxCollider2D com = col.AddComponent<BoxCollider2D>();
+            GameObject hallwayObject = new GameObject("Hallway");
+            BoxCollider2D hallwayCollider = hallwayObject.AddComponent<BoxCollider2D>();
 
             float lowestX = (aX < bX) ? Mathf.FloorToInt(aX) : Mathf.FloorToInt(bX); //We take the floor as the room local coordinate system needs whole numbers only
             float lowestY = (aY < bY) ? Mathf.FloorToInt(aY) : Mathf.FloorToInt(bY);
@@ -799,12 +799,12 @@ namespace PRIVEVIO
 
             // Offset of half the size puts the box's corner at the transform position, matching
             // room colliders.
-            com.offset = new Vector2(xBounds * 0.5f, yBounds * 0.5f);
-            com.size = new Vector2(xBounds, yBounds);
-            col.transform.position = new Vector3(lowestX, lowestY, 0);
-            col.transform.parent = dungeonParent;
+            hallwayCollider.offset = new Vector2(xBounds * 0.5f, yBounds * 0.5f);
+            hallwayCollider.size = new Vector2(xBounds, yBounds);
+            hallwayObject.transform.position = new Vector3(lowestX, lowestY, 0);
+            hallwayObject.transform.parent = dungeonParent;
 
-            return com;
+            return hallwayCollider;
         }
 
         //Clean up existing level on Unity
@@ -812,8 +812,7 @@ namespace PRIVEVIO
         {
             if (dungeonParent != null)
             {
-                int childCount = dungeonParent.childCount;
-                for (int i = childCount - 1; i > -1; i--)
+                for (int i = dungeonParent.childCount - 1; i > -1; i--)
                 {
                     if (Application.isPlaying)
                     {
@@ -984,15 +983,15 @@ namespace PRIVEVIO
                                 {
                                     //Generate the wall
                                     TileDefinitions wallTile = Utility.GetRandomTile(dungeonTheme.wallTiles); //Get the associated data with a random tile from the dungeon theme tile pool
-                                    GameObject dTile = Instantiate(wallTile.tilePrefab, pos + wallTile.offset, Quaternion.identity);
-                                    dTile.transform.parent = dungeonParent;
+                                    GameObject wTile = Instantiate(wallTile.tilePrefab, pos + wallTile.offset, Quaternion.identity);
+                                    wTile.transform.parent = dungeonParent;
 
                                     //Add wall coordinates for setting the tiles of the dungeon grid
                                     //Note that the floor obstacles coordinate grid has to be shifted by 1 to account for the wall boundaries
                                     wallCoords.Add(new Coord(x, y));
 
                                     //Store the grid coordinates with the instantiated object
-                                    dTile.GetComponent<TileObject>().gridPosition = new Coord(x, y);
+                                    wTile.GetComponent<TileObject>().gridPosition = new Coord(x, y);
 
                                     //We also want to spawn a floor under the walls
                                     if (spawnFloorUnderWalls)
@@ -1029,7 +1028,7 @@ namespace PRIVEVIO
 
             //Generate all visual tiles in the scene
             //Randomize tile positions in an array
-            Queue<Coord> unOccupiedCoordsArray = new Queue<Coord>(Utility.ShuffleArray(unOccupiedCoords.ToArray(), Random.Range(System.Int32.MinValue + 1, System.Int32.MaxValue)));
+            Queue<Coord> unOccupiedCoordsQueue = new Queue<Coord>(Utility.ShuffleArray(unOccupiedCoords.ToArray(), Random.Range(System.Int32.MinValue + 1, System.Int32.MaxValue)));
 
             yield return null;
 
@@ -1050,9 +1049,9 @@ namespace PRIVEVIO
             //spawn enemies
             for (int i = 0; i < numberOfEnemies; i++)
             {
-                if (unOccupiedCoordsArray.Count > 0)
+                if (unOccupiedCoordsQueue.Count > 0)
                 {
-                    Coord p = unOccupiedCoordsArray.Dequeue();
+                    Coord p = unOccupiedCoordsQueue.Dequeue();
 
                     //Don't spawn an enemy at the entrance
                     if (p.x < startRoomMinX || p.x > startRoomMaxX || p.y < startRoomMinY || p.y > startRoomMaxY)
@@ -1072,14 +1071,14 @@ namespace PRIVEVIO
                         {
                             // The multiplier is level / 5 floored: level 10 doubles health and
                             // accuracy, level 5 keeps them.
-                            enemyScript.maxHealth *= Mathf.FloorToInt((float)GameManager.instance.level / 5f);
+                            enemyScript.maxHealth *= Mathf.FloorToInt(GameManager.instance.level / 5f);
                             enemyScript.health = enemyScript.maxHealth;
-                            enemyScript.accuracy *= Mathf.FloorToInt((float)GameManager.instance.level / 5f);
+                            enemyScript.accuracy *= Mathf.FloorToInt(GameManager.instance.level / 5f);
                         }
                     }
                     else
                     {
-                        unOccupiedCoordsArray.Enqueue(p); //If we fail position checks, put the queue of available coordinates to access later
+                        unOccupiedCoordsQueue.Enqueue(p); //If we fail position checks, put the queue of available coordinates to access later
                         i--; //and try again with the next coordinate
                     }
                 }
@@ -1105,12 +1104,11 @@ namespace PRIVEVIO
                 //Spawn base number of items
                 for (int i = 0; i < nItems; i++)
                 {
-                    int type = Utility.RandomChance(GameManager.instance.itemManagerScript.categoryProb); //Get the type of the item from the categoryProb array
-                    ItemManager.ItemTypes itemType = (ItemManager.ItemTypes)type;
+                    ItemManager.ItemTypes itemType = (ItemManager.ItemTypes)Utility.RandomChance(GameManager.instance.itemManagerScript.categoryProb); //Get the type of the item from the categoryProb array
 
                     // Dequeue throws when the queue is empty, so this assumes enough free tiles
                     // for all items.
-                    Coord p = unOccupiedCoordsArray.Dequeue();
+                    Coord p = unOccupiedCoordsQueue.Dequeue();
 
                     GameObject container = Instantiate(itemContainerPrefab);
                     container.transform.position = new Vector3(p.x * tilesize_InWorldUnits, 0, p.y * tilesize_InWorldUnits) + (itemOffset * 2.0f);
@@ -1137,7 +1135,7 @@ namespace PRIVEVIO
                 //Spawn a potion of strength
                 if (Random.value <= 0.5f)
                 {
-                    Coord p = unOccupiedCoordsArray.Dequeue();
+                    Coord p = unOccupiedCoordsQueue.Dequeue();
 
                     GameObject container = Instantiate(itemContainerPrefab);
                     container.transform.position = new Vector3(p.x * tilesize_InWorldUnits, 0, p.y * tilesize_InWorldUnits) + (itemOffset * 2.0f);
@@ -1163,7 +1161,7 @@ namespace PRIVEVIO
                 //Spawn a scroll of upgrade
                 if (Random.value <= (Random.Range(8, 13) / 25.0f))
                 {
-                    Coord p = unOccupiedCoordsArray.Dequeue();
+                    Coord p = unOccupiedCoordsQueue.Dequeue();
 
                     GameObject container = Instantiate(itemContainerPrefab);
                     container.transform.position = new Vector3(p.x * tilesize_InWorldUnits, 0, p.y * tilesize_InWorldUnits) + (itemOffset * 2.0f);
@@ -1198,7 +1196,7 @@ namespace PRIVEVIO
                 yield return new WaitForSeconds(levelInitTimeRemaining);
             }
   
-            GameManager.instance.UpdateFOV((int)Player.instance.gridPosition.x, (int)Player.instance.gridPosition.y); //Wait a bit to make sure player is in the right position for initial FOV
+            GameManager.instance.UpdateFOV(Player.instance.gridPosition.x, Player.instance.gridPosition.y); //Wait a bit to make sure player is in the right position for initial FOV
 
             StartCoroutine(GameManager.instance.uiManagerScript.SetupMinimap());
         }
@@ -1251,23 +1249,23 @@ namespace PRIVEVIO
         }
 
         //CA's closed door analogy to detect unreachable tiles (Room bounds = area, count blocks in BFS search tree)
-        private bool MapIsFullyAccessible(bool[,] obstacleMap, int currentObstacleCount, Coord mapCenter, int levelSizeX, int levelSizeY)
+        private bool MapIsFullyAccessible(bool[,] obstacleMap, int currentObstacleCount, Coord startTile, int roomSizeX, int roomSizeY)
         {
             // A fresh flag grid each call keeps earlier fills from marking tiles visited.
-            mapFlags = new bool[levelSizeX, levelSizeY]; //Reset the flags again for the new room generation
+            mapFlags = new bool[roomSizeX, roomSizeY]; //Reset the flags again for the new room generation
 
             Queue<Coord> queue = new Queue<Coord>();
-            queue.Enqueue(mapCenter);
-            mapFlags[mapCenter.x, mapCenter.y] = true;
+            queue.Enqueue(startTile);
+            mapFlags[startTile.x, startTile.y] = true;
 
             int count = 1; //Start counter here, initialized to the base position (counting as the first accesssible tile)
 
-            int x = 0;
+            int dequeuedCount = 0;
             // The fill dequeues at most 100 tiles; in rooms with more open tiles the count falls
             // short and the obstacle is refused.
-            while (queue.Count > 0 && x < 100)
+            while (queue.Count > 0 && dequeuedCount < 100)
             {
-                x++;
+                dequeuedCount++;
 
                 Coord tile = queue.Dequeue();
 
@@ -1280,7 +1278,7 @@ namespace PRIVEVIO
 
                         //Only check for 4-way neighbours, exclude diagonal neighbours through checking for inequality between the modifications
                         //Also ensure that we stay within map boundaries
-                        if (i * i != j * j && neighbourX >= 0 && neighbourX < levelSizeX && neighbourY >= 0 && neighbourY < levelSizeY)
+                        if (i * i != j * j && neighbourX >= 0 && neighbourX < roomSizeX && neighbourY >= 0 && neighbourY < roomSizeY)
                         {
                             if (mapFlags[neighbourX, neighbourY] == false && obstacleMap[neighbourX, neighbourY] == false)
                             {
@@ -1298,7 +1296,7 @@ namespace PRIVEVIO
 
             // The room is fully reachable only if every non-obstacle tile was reached; a 4 by 4
             // room with 3 obstacles needs 13.
-            int targetAccessibleTileCount = (levelSizeX * levelSizeY) - currentObstacleCount; //Account for the tiles abstained from obstacle placement to determine the maximum theoretical number of accesible tiles
+            int targetAccessibleTileCount = (roomSizeX * roomSizeY) - currentObstacleCount; //Account for the tiles abstained from obstacle placement to determine the maximum theoretical number of accesible tiles
 
             //If the empty tiles which were marked as visited is equal to that of what we expect via the number of maximum theoretical tiles, the map is accessible
             return targetAccessibleTileCount == count;

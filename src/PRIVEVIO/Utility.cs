@@ -29,28 +29,28 @@ namespace PRIVEVIO
         /// </summary>
         public static int RandomChance(float[] array)
         {
-            int N = array.Length;
+            int count = array.Length;
 
-            float N2 = array[0];
-            for (int i = 1; i < N; i++)
+            float weightSum = array[0];
+            for (int i = 1; i < count; i++)
             {
-                N2 += (array[i]);
+                weightSum += (array[i]);
             }
-            // Scaling by 0.9999 keeps j just under the total, so a roll of exactly 1 still lands
-            // on the last slot.
-            float j = UnityEngine.Random.value * N2 * 0.9999f;
-            N2 = array[0];
-            for (int i = 0 ; i < N; i++)
+            // Scaling by 0.9999 keeps roll just under the total, so a Random.value of exactly 1
+            // still lands on the last slot.
+            float roll = UnityEngine.Random.value * weightSum * 0.9999f;
+            weightSum = array[0];
+            for (int i = 0 ; i < count; i++)
             {
-                // With weights 1, 3 and a total of 4, a j below 1 picks index 0 and one below 4
+                // With weights 1, 3 and a total of 4, a roll below 1 picks index 0 and one below 4
                 // picks index 1.
-                if (j < N2)
+                if (roll < weightSum)
                 {
                     return i;
                 }
                 else
                 {
-                    N2 += array[i+1];
+                    weightSum += array[i+1];
                 }
             }
             return 0;
@@ -61,24 +61,24 @@ namespace PRIVEVIO
         /// </summary>
         public static TileDefinitions GetRandomTile(TileDefinitions[] tileDefinitions)
         {
-            int N = tileDefinitions.Length;// number of objects
+            int count = tileDefinitions.Length;// number of objects
 
-            float N2 = tileDefinitions[0].probability;
-            for (int i = 1; i < N; i++)
+            float weightSum = tileDefinitions[0].probability;
+            for (int i = 1; i < count; i++)
             {
-                N2 += (tileDefinitions[i].probability);
+                weightSum += (tileDefinitions[i].probability);
             }
-            float j = UnityEngine.Random.value * N2 * 0.9999f;
-            N2 = tileDefinitions[0].probability;
-            for (int i = 0 ; i < N; i++)
+            float roll = UnityEngine.Random.value * weightSum * 0.9999f;
+            weightSum = tileDefinitions[0].probability;
+            for (int i = 0 ; i < count; i++)
             {
-                if (j < N2)
+                if (roll < weightSum)
                 {
                     return tileDefinitions[i];
                 }
                 else
                 {
-                    N2 += tileDefinitions[i+1].probability;
+                    weightSum += tileDefinitions[i+1].probability;
                 }
             }
             return tileDefinitions[0];
