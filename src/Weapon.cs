@@ -32,18 +32,18 @@ public class Weapon : MonoBehaviour {
         {
             // Every enemy within 72 units of a 1-unit sphere along barrel 0's forward is hit, not
             // just the first. Each hit needs an IDamageable component.
-            RaycastHit[] hit = Physics.SphereCastAll(barrels[0].position, 1f, barrels[0].TransformDirection(0f, 0f, 1f), 72f, enemyLayerMask);
+            RaycastHit[] hits = Physics.SphereCastAll(barrels[0].position, 1f, barrels[0].TransformDirection(0f, 0f, 1f), 72f, enemyLayerMask);
             float longestDistance = 0f;
             Vector3 hitPosition = barrels[0].position;
-            for (int i = 0; i < hit.Length; i++)
+            for (int i = 0; i < hits.Length; i++)
             {
-                hit[i].transform.GetComponent<PRIVEVIO.IDamageable>().Damage(accuracy, damage, this.weaponName);
+                hits[i].transform.GetComponent<PRIVEVIO.IDamageable>().Damage(accuracy, damage, this.weaponName);
 
-                float distance = hit[i].distance;
+                float distance = hits[i].distance;
                 if (longestDistance < distance)
                 {
                     longestDistance = distance;
-                    hitPosition = hit[i].point;
+                    hitPosition = hits[i].point;
                 }
             }
 
@@ -76,7 +76,7 @@ public class Weapon : MonoBehaviour {
         {
             for (int i = 0; i < barrels.Length; i++)
             {
-                GameObject bulletObj = (GameObject)Instantiate(bullets);
+                GameObject bulletObj = Instantiate(bullets);
 
                 Bullet bullet = bulletObj.GetComponent<Bullet>();
                 bullet.damage = damage;

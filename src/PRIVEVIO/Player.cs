@@ -141,8 +141,8 @@ namespace PRIVEVIO
                     {
                         if (GameManager.instance.canSeeThroughGridPosition(i, j) && GameManager.instance.lightmap[i, j] > 0f)
                         {
-                            float xPos = (float)i * tilesize;
-                            float yPos = (float)j * tilesize;
+                            float xPos = i * tilesize;
+                            float yPos = j * tilesize;
                             float xDist = targetPosition.x - xPos;
                             float yDist = targetPosition.z - yPos;
                             float distSqr = xDist * xDist + yDist * yDist;
@@ -211,7 +211,7 @@ namespace PRIVEVIO
 
                 int xSize = GameManager.instance.boardScript.xSize;
                 int ySize = GameManager.instance.boardScript.ySize;
-                int prevDijkstraValue = 100000;
+                int lowestDijkstraValue = GameManager.DMAX;
                 for (int i = -1; i <= 1; i++)
                 {
                     for (int j = -1; j <= 1; j++)
@@ -227,9 +227,9 @@ namespace PRIVEVIO
                             if (xLoc > -1 && yLoc > -1 && xLoc < xSize && yLoc < ySize)
                             {
                                 int dijkstraValue = GameManager.instance.dijkstraAutoExplorePlayer[xLoc, yLoc];
-                                if (dijkstraValue < prevDijkstraValue)
+                                if (dijkstraValue < lowestDijkstraValue)
                                 {
-                                    prevDijkstraValue = dijkstraValue;
+                                    lowestDijkstraValue = dijkstraValue;
                                     horizontal = i;
                                     vertical = j;
                                 }
@@ -342,29 +342,29 @@ namespace PRIVEVIO
         protected override void CalculateSpeed()
         {
             GameManager.instance.BuildDijkstra();
-            float weaponSpeedMod = 1f;
+            float armorSpeedMod = 1f;
             if (hand2HasItem)
             {
-                int weaponStrength = 0;
+                int armorStrength = 0;
                 if (hand2HasItem)
                 {
                     // This is the armour strength requirement after upgrades. Each point above the
                     // hero's strength multiplies the move cost by 1.3, for example a gap of 2
                     // gives about 1.69 times moveEnergy.
-                    weaponStrength = hand2Item.item.weaponRequiredStrength - hand2Item.upgradeLevel;
+                    armorStrength = hand2Item.item.weaponRequiredStrength - hand2Item.upgradeLevel;
                 }
-                if (weaponStrength > strength)
+                if (armorStrength > strength)
                 {
-                    weaponSpeedMod = Mathf.Pow(1.3f, weaponStrength - strength);
+                    armorSpeedMod = Mathf.Pow(1.3f, armorStrength - strength);
                 }
             }
 
-            energyBalance += Mathf.RoundToInt(moveEnergy * weaponSpeedMod);
+            energyBalance += Mathf.RoundToInt(moveEnergy * armorSpeedMod);
         }
 
         protected override void OnCantMove(IDamageable component)
         {
-            int attackRoll = 0;
+            int damageRoll = 0;
             
             int weaponStrength = 0;
             int accuracyRolls = accuracy;
@@ -399,17 +399,17 @@ namespace PRIVEVIO
             }
 
             int k;
-            // The attack roll is the average of accuracyRolls uniform draws from 0 to attackRange.
+            // The damage roll is the average of accuracyRolls uniform draws from 0 to attackRange.
             // More rolls pull the result toward the middle of the range; no rolls give 0.
             for (k = 0; k < accuracyRolls; k++)
             {
-                attackRoll += UnityEngine.Random.Range(0, attackRange + 1);
+                damageRoll += UnityEngine.Random.Range(0, attackRange + 1);
             }
-            attackRoll = Mathf.RoundToInt((float)attackRoll / (float)Mathf.Max(accuracyRolls, 1));
+            damageRoll = Mathf.RoundToInt((float)damageRoll / Mathf.Max(accuracyRolls, 1));
             SoundManager.instance.RandomizeSfx(1f, audioAttack1, audioAttack2);
 
-            attackRoll = Mathf.RoundToInt(attackRoll * GameManager.instance.attackModifier);
-            int damage = component.Damage(UnityEngine.Random.Range(0, accuracyRolls), attackRoll, entityName);
+            damageRoll = Mathf.RoundToInt(damageRoll * GameManager.instance.attackModifier);
+            int damage = component.Damage(UnityEngine.Random.Range(0, accuracyRolls), damageRoll, entityName);
             // Durability is only lost when the target's Damage result is above -5.
             if(hand1HasItem && damage > -5)
             {
@@ -449,43 +449,43 @@ namespace PRIVEVIO
         public int Damage(int attackRoll, int damage, string name)
         {
             Debug.Log("Accuracy of Attack:" + attackRoll + "; Damage of Attack:" + damage);
-            int dodgeRoll = dodge;
-            int weaponStrength = 0;
+            int dodgeRange = dodge;
+            int armorStrength = 0;
             if(hand2HasItem)
             {
-                weaponStrength = hand2Item.item.weaponRequiredStrength - hand2Item.upgradeLevel;
-                if (strength > weaponStrength)
+                armorStrength = hand2Item.item.weaponRequiredStrength - hand2Item.upgradeLevel;
+                if (strength > armorStrength)
                 {
-                    dodgeRoll += strength - weaponStrength;
+                    dodgeRange += strength - armorStrength;
                 }
-                else if (strength < weaponStrength)
+                else if (strength < armorStrength)
                 {
                     // Carrying too heavy an armour divides dodge by 1.5 for each point of
                     // shortfall, while spare strength adds to dodge one for one.
-                    dodgeRoll = Mathf.RoundToInt(dodgeRoll / Mathf.Pow(1.5f, weaponStrength - strength));
+                    dodgeRange = Mathf.RoundToInt(dodgeRange / Mathf.Pow(1.5f, armorStrength - strength));
                 }
             }
             GameObject infoMessage = Instantiate(GameManager.instance.textAttackInfoPrefab, transform.position, Camera.main.transform.rotation);
             TextMesh textMesh = infoMessage.GetComponent<TextMesh>();
-            int dodgeClutch = UnityEngine.Random.Range(0, dodgeRoll + 1);
+            int dodgeRoll = UnityEngine.Random.Range(0, dodgeRange + 1);
             if (stunned)
             {
-                dodgeClutch = 0;
+                dodgeRoll = 0;
             }
-            int defenseClutch = 0;
+            int defenseRoll = 0;
             int defenseRange = defense;
             if(hand2HasItem)
             {
                 defenseRange += Mathf.RoundToInt(UnityEngine.Random.Range(hand2Item.item.damage.x, hand2Item.item.damage.y + 1f)) + (hand2Item.upgradeLevel - 1);
             }
-            defenseClutch += UnityEngine.Random.Range(0, defenseRange + 1);
+            defenseRoll += UnityEngine.Random.Range(0, defenseRange + 1);
 
-            int blockRoll = Mathf.RoundToInt(defenseClutch * GameManager.instance.attackModifier);
+            int blockRoll = Mathf.RoundToInt(defenseRoll * GameManager.instance.attackModifier);
 
-            GameManager.instance.uiManagerScript.AddInfoText(name.ToUpper() + " - Acc:" + attackRoll + "; Dmg:" + damage + "; " + entityName.ToUpper() + " - Dodge:" + dodgeClutch + "; Def:" + blockRoll);
+            GameManager.instance.uiManagerScript.AddInfoText(name.ToUpper() + " - Acc:" + attackRoll + "; Dmg:" + damage + "; " + entityName.ToUpper() + " - Dodge:" + dodgeRoll + "; Def:" + blockRoll);
 
             // A hit counts only when accuracy beats the dodge roll. A tie goes to the hero.
-            if (attackRoll <= dodgeClutch)
+            if (attackRoll <= dodgeRoll)
             {
                 damage = 0;
                 GameManager.instance.uiManagerScript.AddInfoText(entityName + " dodged " + name);
@@ -719,7 +719,7 @@ namespace PRIVEVIO
                 visualTransform.localRotation = Quaternion.Euler(0f, 90 * xDir + (90 - 90 * yDir) * (yDir * yDir) + rotationOffset, 0f);
                 int weaponStrength = 0;
                 int attackRange = 0;
-                int finalAccuracyRoll = 0;
+                int damageRoll = 0;
                 if (hand1HasItem)
                 {
                     weaponStrength = hand1Item.item.weaponRequiredStrength - hand1Item.upgradeLevel;
@@ -729,7 +729,7 @@ namespace PRIVEVIO
                         attackRange += UnityEngine.Random.Range(0, strength - weaponStrength + 1);
                     }
                 }
-                finalAccuracyRoll = UnityEngine.Random.Range(0, attackRange + 1);
+                damageRoll = UnityEngine.Random.Range(0, attackRange + 1);
 
                 int accuracyRolls = accuracy;
                 float delay = 1f;
@@ -747,9 +747,9 @@ namespace PRIVEVIO
                     }
                 }
 
-                finalAccuracyRoll = Mathf.RoundToInt(finalAccuracyRoll * GameManager.instance.attackModifier);
+                damageRoll = Mathf.RoundToInt(damageRoll * GameManager.instance.attackModifier);
                 hand1RangedWeapon.accuracy = UnityEngine.Random.Range(0, accuracyRolls);
-                hand1RangedWeapon.damage = finalAccuracyRoll;
+                hand1RangedWeapon.damage = damageRoll;
                 hand1RangedWeapon.weaponName = hand1Item.item.itemName;
                 // Distance is turned into world units at 12 per tile. A non-plasma shot also holds
                 // the turn for the flight time, which means 50 world units per second.
@@ -821,8 +821,8 @@ namespace PRIVEVIO
             // The projectile flies at 75 world units per second. The control points sit 6 units
             // high for each 12 units of distance, so longer throws arc higher.
             float timeToTarget = distanceToTarget / 75f;
-            Vector3 throwStartPosition1 = throwStartPosition + new Vector3(0f, 6f * (distanceToTarget / 12f), 0f);
-            Vector3 targetPosition1 = targetPosition + new Vector3(0f, 6f * (distanceToTarget / 12f), 0f);
+            Vector3 startControlPoint = throwStartPosition + new Vector3(0f, 6f * (distanceToTarget / 12f), 0f);
+            Vector3 endControlPoint = targetPosition + new Vector3(0f, 6f * (distanceToTarget / 12f), 0f);
 
             // moveDelay is extended by the flight time, which keeps the next move from starting
             // while the potion is still in the air.
@@ -830,7 +830,7 @@ namespace PRIVEVIO
 
             for (float t = 0f; t < 1f; t += Time.deltaTime / timeToTarget)
             {
-                potionToThrow.transform.position = GameManager.GetPointAlongCurve(throwStartPosition, throwStartPosition1, targetPosition1, targetPosition, t);
+                potionToThrow.transform.position = GameManager.GetPointAlongCurve(throwStartPosition, startControlPoint, endControlPoint, targetPosition, t);
                 yield return null;
             }
             int enemyIndex = -1;
@@ -847,10 +847,10 @@ namespace PRIVEVIO
             {
                 if(potionThrown.type == ItemManager.ItemTypes.POTION)
                 {
-                    float identifyCheck = UnityEngine.Random.value;
+                    float effectRoll = UnityEngine.Random.value;
                     // A thrown potion hits with its effect 20% of the time. Otherwise it only does
                     // 1 to 2 damage as a bottle, since Random.Range excludes the upper int bound.
-                    if(identifyCheck <= 0.2f)
+                    if(effectRoll <= 0.2f)
                     {
                         Enemy enemy = GameManager.instance.enemies[enemyIndex].GetComponent<Enemy>();
                         if(potionThrown.isPotionOfDisintegration)
@@ -1078,10 +1078,10 @@ namespace PRIVEVIO
                                     }
                                     if (!myCloseList.Contains(c))
                                     {
-                                        int new_mCost = n.gCost + 1;
-                                        if (new_mCost < c.gCost || cIndex == -1)
+                                        int newGCost = n.gCost + 1;
+                                        if (newGCost < c.gCost || cIndex == -1)
                                         {
-                                            c.gCost = new_mCost;
+                                            c.gCost = newGCost;
                                             c.hCost = IntDistance(c.position.x, c.position.y, targetXPos, targetYPos);
                                             c.parent = n;
                                             if (cIndex == -1)
