@@ -213,7 +213,7 @@ namespace PRIVEVIO {
 			luckModifier = 0.5f + 0.5f * (characterDefinition.Luck / 3f);
 
 			//Create the player
-			player = (GameObject)Instantiate(playerTile);
+			player = Instantiate(playerTile);
 			player.transform.parent = transform;
 			player.GetComponent<TileObject>().isVisible = true;
 			player.GetComponent<Player>().entityName = characterDefinition.characterName;
@@ -509,13 +509,13 @@ namespace PRIVEVIO {
 								// Brightness falls off with squared distance; at 0.8 of radius
 								// squared it reaches zero, e.g. radius 8 and dx*dx+dy*dy 52 gives
 								// 1 - 1.25*0.8125, about -0.016, clamped to 0.
-								float i = 1.0f - (1.25f * distance);
+								float brightness = 1.0f - (1.25f * distance);
 								// Near-zero light counts as unlit so UpdateFOV neither reveals nor
 								// marks such tiles visited.
-								if (i < 0.05f) {
-									i = 0f;
+								if (brightness < 0.05f) {
+									brightness = 0f;
 								}
-								lightmap[X, Y] = i;
+								lightmap[X, Y] = brightness;
 							}
 							if (blocked) {//previous cell was a blocking one
 								// Still in shadow: walls keep pushing the start slope, and the
@@ -712,9 +712,9 @@ namespace PRIVEVIO {
 							if (Player.instance.hand1RangedWeapon.isPlasma) {
 								// Plasma range extends to the furthest enemy lying behind the
 								// target within the remaining radius.
-								int dist = radius - playerDist;
+								int remainingRange = radius - playerDist;
 								int backPierceBonusRange = 0;
-								for (int i = 0; i < dist; i++) {
+								for (int i = 0; i < remainingRange; i++) {
 									int x = position.x + vx * (1 + i);
 									int y = position.y + vy * (1 + i);
 									for (int j = enemies.Count - 1; j > -1; j--) {
@@ -748,7 +748,7 @@ namespace PRIVEVIO {
 				int py = position.y;
 				while (mindist > 0) {
 					minplayerDist = Int32.MaxValue;
-					int dx = -1, dy = -1;
+					int bestX = -1, bestY = -1;
 					for (x = -1; x <= 1; x++) {
 						for (y = -1; y <= 1; y++) {
 							if (x * x != y * y) {
@@ -759,14 +759,14 @@ namespace PRIVEVIO {
 									// tile, only as a destination or as the player's own tile.
 									if (instance.dijkstraPlayer[newX, newY] < mindist && (instance.boardScript.levelGrid[newX, newY] != BoardManager.TileType.Exit || instance.dijkstraPlayer[newX, newY] == 0)) {
 										mindist = instance.dijkstraPlayer[newX, newY];
-										dx = newX;
-										dy = newY;
+										bestX = newX;
+										bestY = newY;
 										minplayerDist = IntSqrDistanceToPlayer(newX, newY);
 									} else if (instance.dijkstraPlayer[newX, newY] == mindist && mindist < DMAX) {
 										int newplayerDist = IntSqrDistanceToPlayer(newX, newY);
 										if (newplayerDist < minplayerDist) {
-											dx = newX;
-											dy = newY;
+											bestX = newX;
+											bestY = newY;
 											minplayerDist = newplayerDist;
 										}
 									}
@@ -775,15 +775,15 @@ namespace PRIVEVIO {
 						}
 					}
 					// No neighbour had a lower distance, so the target cannot be reached.
-					if (dx == -1 && dy == -1) {
+					if (bestX == -1 && bestY == -1) {
 						//couldn't find a path
 						path.Clear();
 						return;
 					} else {
-						px = dx;
-						py = dy;
+						px = bestX;
+						py = bestY;
 						//add the destination to path
-						path.Add(new Coord(dx, dy));
+						path.Add(new Coord(bestX, bestY));
 					}
 				}
 				Debug.Log(path.Count);
@@ -834,7 +834,7 @@ namespace PRIVEVIO {
 
 			int deltax = x1 - x0;
 			int deltay = fastAbs(y1 - y0);
-			int error = (int)fastFloor((float)deltax / 2.0f);
+			int error = fastFloor(deltax / 2.0f);
 			int y = y0;
 			int ystep;
 			if (y0 < y1)
@@ -846,7 +846,7 @@ namespace PRIVEVIO {
 				if (steep) {
 					// Coordinates were swapped for steep lines, so they are swapped back when
 					// checking the grid.
-					if (!canSeeThroughGridPosition(y, (int)x)) {
+					if (!canSeeThroughGridPosition(y, x)) {
 						if (y != y0 || x != x0) {
 							if (y != y1 || x != x1)
 								return (false);
@@ -983,8 +983,8 @@ namespace PRIVEVIO {
 			int limit = UnityEngine.Random.Range(3, 6) + instance.level % 5;
 
 
-			int missingBowmen = limit - enemies.Count;
-			if (missingBowmen > 0) {
+			int missingEnemies = limit - enemies.Count;
+			if (missingEnemies > 0) {
 				List<Coord> spawnPositions = new List<Coord>();
 				//populate potential spawn positions
 				int xLimit = instance.boardScript.xSize;
@@ -1003,12 +1003,12 @@ namespace PRIVEVIO {
 				}
 
 				//now randomly add bowmen to spawn positions
-				for (int i = 0; i < missingBowmen; i++) {
+				for (int i = 0; i < missingEnemies; i++) {
 					int index = UnityEngine.Random.Range(0, spawnPositions.Count);
 					Coord coord = spawnPositions[index];
 					spawnPositions.RemoveAt(index);
 					//instantiate bowman
-					GameObject go = (GameObject)Instantiate(instance.enemyManagerScript.GetEnemyPrefab(level));
+					GameObject go = Instantiate(instance.enemyManagerScript.GetEnemyPrefab(level));
 					go.transform.position = new Vector3(coord.x * boardScript.tilesize_InWorldUnits, 0.0f, coord.y * boardScript.tilesize_InWorldUnits) + boardScript.enemyOffset;
 					go.transform.parent = boardScript.dungeonParent;
 					Enemy script = go.GetComponent<Enemy>();
