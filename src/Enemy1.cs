@@ -12,8 +12,8 @@ public class Enemy1 : Enemy
         // x and y hold the chosen step, one of the four orthogonal directions.
         int x = 0;
         int y = 0;
-        // Squared grid distance, so 1 means orthogonally adjacent to the player.
-        int canSeePlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
+        // Manhattan grid distance, so 1 means orthogonally adjacent to the player.
+        int distanceToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
         bool madeDecision = false;
 
         //Get a count of possible tiles
@@ -63,7 +63,7 @@ public class Enemy1 : Enemy
         }
 
         //Next to the player: attack
-        if (canSeePlayer == 1 && totalCanMoveToTiles == 0)
+        if (distanceToPlayer == 1 && totalCanMoveToTiles == 0)
         {
             // Unit direction toward the adjacent player, which also sets the facing below.
             x = Player.instance.gridPosition.x - gridPosition.x;
@@ -75,14 +75,14 @@ public class Enemy1 : Enemy
         }
         else if (WithinDijkstraRange())
         {
-            int N = int.MaxValue;
-            int canSeePlayerMin = int.MaxValue;
+            int bestDijkstraValue = int.MaxValue;
+            int minPlayerDistance = int.MaxValue;
             // When fleeing, the search flips to look for the highest distance instead of the
             // lowest; under the scroll of challenge fleeing enemies chase, so it does not flip.
             if ((inTerrorTurns > -1 || haveStolenItem) && !GameManager.instance.scrollOfChallengeRead)//Sprint away from the player
             {
 
-                N = -int.MaxValue;
+                bestDijkstraValue = -int.MaxValue;
             }
 
             for (int i = -1; i <= 1; i++)
@@ -111,9 +111,9 @@ public class Enemy1 : Enemy
                                         Debug.Log("Got here");
                                         // Values of 100000 or more are treated as unreachable and
                                         // skipped.
-                                        if (dijkstraValue < 100000 && dijkstraValue > N)
+                                        if (dijkstraValue < GameManager.DMAX && dijkstraValue > bestDijkstraValue)
                                         {
-                                            N = dijkstraValue;
+                                            bestDijkstraValue = dijkstraValue;
                                             x = i;
                                             y = j;
                                         }
@@ -122,23 +122,23 @@ public class Enemy1 : Enemy
                                 }
                                 // The tile stepped off last turn gets a penalty of 2, which
                                 // discourages stepping back and forth between two tiles.
-                                if (dijkstraValue < 100000 && x1 == prevPosition1.x && y1 == prevPosition1.y)
+                                if (dijkstraValue < GameManager.DMAX && x1 == prevPosition1.x && y1 == prevPosition1.y)
                                 {
                                     dijkstraValue += 2;
                                 }
-                                if (dijkstraValue < N)
+                                if (dijkstraValue < bestDijkstraValue)
                                 {
-                                    N = dijkstraValue;
-                                    canSeePlayerMin = IntDistanceToPlayer(x1, y1);
+                                    bestDijkstraValue = dijkstraValue;
+                                    minPlayerDistance = IntDistanceToPlayer(x1, y1);
                                     x = i;
                                     y = j;
                                 }
-                                else if (dijkstraValue == N)
+                                else if (dijkstraValue == bestDijkstraValue)
                                 {
-                                    int dijkstraDistance = IntDistanceToPlayer(x1, y1);
-                                    if (dijkstraDistance < canSeePlayerMin)
+                                    int playerDistance = IntDistanceToPlayer(x1, y1);
+                                    if (playerDistance < minPlayerDistance)
                                     {
-                                        canSeePlayerMin = dijkstraDistance;
+                                        minPlayerDistance = playerDistance;
                                         x = i;
                                         y = j;
                                     }

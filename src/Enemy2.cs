@@ -86,12 +86,12 @@ public class Enemy2 : Enemy
 
 
 
-        int minDijkstraValue = int.MaxValue;
+        int bestDijkstraValue = int.MaxValue;
         // Backs off only when it sees the player, by picking the neighbour with the highest
         // reachable distance.
         if (dijkstraPlayerValue < minRange && canSeePlayerFromHere)//If Player is close to the enemy and the enemy can see the player, run backwards from the player
         {
-            minDijkstraValue = -int.MaxValue;
+            bestDijkstraValue = -int.MaxValue;
             for (int i = -1; i <= 1; i++)
             {
                 for (int j = -1; j <= 1; j++)
@@ -108,10 +108,10 @@ public class Enemy2 : Enemy
                                 GameManager.instance.boardScript.interactablesGrid[x1, y1] == BoardManager.DamageableTypes.NULL)
                             {
                                 int dijkstraValue = GameManager.instance.dijkstraPlayer[x1, y1];
-                                if (dijkstraValue < 100000 && dijkstraValue > minDijkstraValue)
+                                if (dijkstraValue < GameManager.DMAX && dijkstraValue > bestDijkstraValue)
                                 {
                                     madeDecision = true;
-                                    minDijkstraValue = dijkstraValue;
+                                    bestDijkstraValue = dijkstraValue;
                                     x = i;
                                     y = j;
                                 }
@@ -123,7 +123,7 @@ public class Enemy2 : Enemy
         }
         else if (WithinDijkstraRange())//Else if within range search surrounding tile's dijkstra values, run towards a nice tile
         {
-            minDijkstraValue = int.MaxValue;
+            bestDijkstraValue = int.MaxValue;
             for (int i = -1; i <= 1; i++)
             {
                 for (int j = -1; j <= 1; j++)
@@ -150,7 +150,7 @@ public class Enemy2 : Enemy
                                         if (GameManager.instance.CanSee(Player.instance.gridPosition.x, Player.instance.gridPosition.y, x1, y1))
                                         {
                                             madeDecision = true;
-                                            minDijkstraValue = dijkstraValue;
+                                            bestDijkstraValue = dijkstraValue;
                                             x = i;
                                             y = j;
                                             i = 2;
@@ -161,25 +161,25 @@ public class Enemy2 : Enemy
                                             // A band tile without sight is kept, but the scan goes
                                             // on looking for a band tile with sight.
                                             madeDecision = true;
-                                            minDijkstraValue = dijkstraValue;
+                                            bestDijkstraValue = dijkstraValue;
                                             x = i;
                                             y = j;
                                         }
                                     }
-                                    else if (dijkstraValue < 100000 && dijkstraValue < minDijkstraValue)
+                                    else if (dijkstraValue < GameManager.DMAX && dijkstraValue < bestDijkstraValue)
                                     {
                                         madeDecision = true;
-                                        minDijkstraValue = dijkstraValue;
+                                        bestDijkstraValue = dijkstraValue;
                                         x = i;
                                         y = j;
                                     }
                                 }
                                 else
                                 {
-                                    if (dijkstraValue < 100000 && dijkstraValue < minDijkstraValue)
+                                    if (dijkstraValue < GameManager.DMAX && dijkstraValue < bestDijkstraValue)
                                     {
                                         madeDecision = true;
-                                        minDijkstraValue = dijkstraValue;
+                                        bestDijkstraValue = dijkstraValue;
                                         x = i;
                                         y = j;
                                     }

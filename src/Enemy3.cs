@@ -14,8 +14,8 @@ public class Enemy3 : Enemy
     {
         int x = 0;
         int y = 0;
-        // Squared grid distance; 1 means adjacent.
-        int canSeePlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
+        // Manhattan grid distance; 1 means adjacent.
+        int distanceToPlayer = IntDistanceToPlayer(gridPosition.x, gridPosition.y);
         bool madeDecision = false;
 
         int totalCanMoveToTiles = 0;
@@ -62,7 +62,7 @@ public class Enemy3 : Enemy
             // Only fires when the player shares a row or column and is more than one tile away.
             if (xDist == 0 || yDist == 0)//If player is in a straight line
             {
-                if (canSeePlayer > 1)
+                if (distanceToPlayer > 1)
                 {
                     x = Player.instance.gridPosition.x - gridPosition.x;
                     y = Player.instance.gridPosition.y - gridPosition.y;
@@ -91,7 +91,7 @@ public class Enemy3 : Enemy
 
 
         //Next to the player: attack
-        if (canSeePlayer == 1 && totalCanMoveToTiles == 0)//Player
+        if (distanceToPlayer == 1 && totalCanMoveToTiles == 0)//Player
         {
             x = Player.instance.gridPosition.x - gridPosition.x;
             y = Player.instance.gridPosition.y - gridPosition.y;
@@ -103,12 +103,12 @@ public class Enemy3 : Enemy
 
         else if (WithinDijkstraRange())//If within range search surrounding tile's dijkstra values, run towards player
         {
-            int N = int.MaxValue;
-            int canSeePlayerMin = int.MaxValue;
+            int bestDijkstraValue = int.MaxValue;
+            int minPlayerDistance = int.MaxValue;
             if (inTerrorTurns > -1 || haveStolenItem)//Sprint away from the player
             {
 
-                N = -int.MaxValue;
+                bestDijkstraValue = -int.MaxValue;
             }
             for (int i = -1; i <= 1; i++)
             {
@@ -130,9 +130,9 @@ public class Enemy3 : Enemy
                                 if (inTerrorTurns > -1 || haveStolenItem)
                                 {
                                     Debug.Log("Got here");
-                                    if (dijkstraValue < 100000 && dijkstraValue > N)
+                                    if (dijkstraValue < GameManager.DMAX && dijkstraValue > bestDijkstraValue)
                                     {
-                                        N = dijkstraValue;
+                                        bestDijkstraValue = dijkstraValue;
                                         x = i;
                                         y = j;
                                     }
@@ -141,23 +141,23 @@ public class Enemy3 : Enemy
                                 {
                                     // Stepping back onto the last tile costs 1 extra here, a
                                     // lighter penalty than the melee enemy's 2.
-                                    if (dijkstraValue < 100000 && x1 == prevPosition1.x && y1 == prevPosition1.y)
+                                    if (dijkstraValue < GameManager.DMAX && x1 == prevPosition1.x && y1 == prevPosition1.y)
                                     {
                                         dijkstraValue += 1;
                                     }
-                                    if (dijkstraValue < N)
+                                    if (dijkstraValue < bestDijkstraValue)
                                     {
-                                        N = dijkstraValue;
-                                        canSeePlayerMin = IntDistanceToPlayer(x1, y1);
+                                        bestDijkstraValue = dijkstraValue;
+                                        minPlayerDistance = IntDistanceToPlayer(x1, y1);
                                         x = i;
                                         y = j;
                                     }
-                                    else if (dijkstraValue == N)
+                                    else if (dijkstraValue == bestDijkstraValue)
                                     {
-                                        int dijkstraDistance = IntDistanceToPlayer(x1, y1);
-                                        if (dijkstraDistance < canSeePlayerMin)
+                                        int playerDistance = IntDistanceToPlayer(x1, y1);
+                                        if (playerDistance < minPlayerDistance)
                                         {
-                                            canSeePlayerMin = dijkstraDistance;
+                                            minPlayerDistance = playerDistance;
                                             x = i;
                                             y = j;
                                         }

@@ -33,12 +33,12 @@ public class Goo : PRIVEVIO.Enemy
             // shoots.
             if (Random.value > 0.1f || Mathf.Approximately(PRIVEVIO.GameManager.instance.lightmap[gridPosition.x, gridPosition.y], 0f))
             {
-                int distance = int.MaxValue;
+                int bestDistance = int.MaxValue;
                 if (inTerrorTurns > -1)
                 {
                     // In terror it seeks the farthest free neighbour, so the start flips to the
                     // lowest bound.
-                    distance = -int.MaxValue;
+                    bestDistance = -int.MaxValue;
                 }
                 for (int i = -1; i <= 1; i++)
                 {
@@ -60,18 +60,18 @@ public class Goo : PRIVEVIO.Enemy
                                 int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                                 if (inTerrorTurns > -1)
                                 {
-                                    if (posDistanceToPlayer > distance)
+                                    if (posDistanceToPlayer > bestDistance)
                                     {
-                                        distance = posDistanceToPlayer;
+                                        bestDistance = posDistanceToPlayer;
                                         horizontalDir = i;
                                         verticalDir = j;
                                     }
                                 }
                                 else
                                 {
-                                    if (posDistanceToPlayer < distance)
+                                    if (posDistanceToPlayer < bestDistance)
                                     {
-                                        distance = posDistanceToPlayer;
+                                        bestDistance = posDistanceToPlayer;
                                         horizontalDir = i;
                                         verticalDir = j;
                                     }

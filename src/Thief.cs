@@ -33,10 +33,10 @@ public class Thief : PRIVEVIO.Enemy
         {
             // Nearest tile while chasing. With terror ≥ 0 the start flips so that the farthest
             // tile wins.
-            int distance = int.MaxValue;
+            int bestDistance = int.MaxValue;
             if (inTerrorTurns > -1)
             {
-                distance = -int.MaxValue;
+                bestDistance = -int.MaxValue;
             }
             for (int i = -1; i <= 1; i++)
             {
@@ -58,18 +58,18 @@ public class Thief : PRIVEVIO.Enemy
                             int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
                             if (inTerrorTurns > -1)
                             {
-                                if (posDistanceToPlayer > distance)
+                                if (posDistanceToPlayer > bestDistance)
                                 {
-                                    distance = posDistanceToPlayer;
+                                    bestDistance = posDistanceToPlayer;
                                     horizontalDir = i;
                                     verticalDir = j;
                                 }
                             }
                             else
                             {
-                                if (posDistanceToPlayer < distance)
+                                if (posDistanceToPlayer < bestDistance)
                                 {
-                                    distance = posDistanceToPlayer;
+                                    bestDistance = posDistanceToPlayer;
                                     horizontalDir = i;
                                     verticalDir = j;
                                 }

@@ -101,18 +101,18 @@ namespace PRIVEVIO
                 Player.instance.autoExplore = false;
             }
 
-            // Hit roll: the average of (accuracy + reports) rolls, each in 0..attack+reports. With
+            // Damage roll: the average of (accuracy + reports) rolls, each in 0..attack+reports. With
             // accuracy 2, attack 3 and no reports there are two rolls of 0..3, rounded to the
             // nearest whole number.
-            int totalAccuracy = 0;
+            int damageRoll = 0;
             int i;
             for (i = 0; i < (accuracy + GameManager.instance.numberOfScoutingReportsCompleted); i++)
             {
-                totalAccuracy += Random.Range(0, attack+1 + GameManager.instance.numberOfScoutingReportsCompleted);
+                damageRoll += Random.Range(0, attack+1 + GameManager.instance.numberOfScoutingReportsCompleted);
             }
 
             // The divisor is accuracy + reports, so it must be at least 1.
-            totalAccuracy = Mathf.RoundToInt((float)totalAccuracy / (accuracy + GameManager.instance.numberOfScoutingReportsCompleted));
+            damageRoll = Mathf.RoundToInt((float)damageRoll / (accuracy + GameManager.instance.numberOfScoutingReportsCompleted));
 
             SoundManager.instance.RandomizeSfx(1f, audioAttack1, audioAttack2);
 
@@ -125,18 +125,18 @@ namespace PRIVEVIO
             }
 
             // The average of (reports + 1) rolls in 0..accuracy+reports.
-            int pDamageRoll = accuracy + GameManager.instance.numberOfScoutingReportsCompleted;
-            int pDamage = Random.Range(0, pDamageRoll + 1);
+            int attackRollMax = accuracy + GameManager.instance.numberOfScoutingReportsCompleted;
+            int attackRoll = Random.Range(0, attackRollMax + 1);
             for (i = 0; i < GameManager.instance.numberOfScoutingReportsCompleted; i++)
             {
-                pDamage += Random.Range(0, pDamageRoll + 1);
+                attackRoll += Random.Range(0, attackRollMax + 1);
             }
 
-            pDamage = Mathf.RoundToInt((float)pDamage / (GameManager.instance.numberOfScoutingReportsCompleted + 1));
+            attackRoll = Mathf.RoundToInt((float)attackRoll / (GameManager.instance.numberOfScoutingReportsCompleted + 1));
 
-            // pDamage is passed as Damage's attackRoll argument, and the enrage-scaled
-            // totalAccuracy as its damage argument.
-            int damage = component.Damage(pDamage, totalAccuracy*damageMultiplier, entityName);
+            // attackRoll is passed as Damage's attackRoll argument, and the enrage-scaled
+            // damageRoll as its damage argument.
+            int damage = component.Damage(attackRoll, damageRoll*damageMultiplier, entityName);
 
 			// Heal equals the damage dealt, clamped to the missing health. With 8/10 HP and 5
 			// damage dealt it heals 2.

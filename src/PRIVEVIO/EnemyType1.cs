@@ -66,26 +66,26 @@ namespace PRIVEVIO
                     {
                         if (i * i != j * j) // Is either one, but not both.
                         {
-                            int xDir = gridPosition.x + i;
-                            int yDir = gridPosition.y + j;
+                            int x = gridPosition.x + i;
+                            int y = gridPosition.y + j;
 
                             // Check if there's an open floor at that spot and if it's a valid target.
-                            if (xDir > -1 && yDir > -1 &&
-                            xDir < GameManager.instance.boardScript.xSize && yDir < GameManager.instance.boardScript.ySize &&
-                            GameManager.instance.boardScript.levelGrid[xDir, yDir] != 0
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[xDir, yDir] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
+                            if (x > -1 && y > -1 &&
+                            x < GameManager.instance.boardScript.xSize && y < GameManager.instance.boardScript.ySize &&
+                            GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
                             {
                                 hasMoved = true;
 
                                 // dijkstraPlayer is the step distance to the player; unreachable
                                 // tiles hold int.MaxValue.
-                                int currentDist = GameManager.instance.dijkstraPlayer[xDir, yDir]; // Get dijkstta tile distance.
+                                int currentDist = GameManager.instance.dijkstraPlayer[x, y]; // Get dijkstta tile distance.
 
                                 // Add penalty for having recently been here to avoid "bumping" behavior;
                                 // when fleeing the farthest tile wins, so the penalty lowers the distance.
-                                if (currentDist < int.MaxValue && xDir == prevPosition1.x && yDir == prevPosition1.y)
+                                if (currentDist < int.MaxValue && x == prevPosition1.x && y == prevPosition1.y)
                                 {
                                     currentDist += (inTerrorTurns > -1) ? -5 : 5;
                                 }
@@ -104,14 +104,14 @@ namespace PRIVEVIO
                                 else if (currentDist < dist)
                                 {
                                     dist = currentDist;
-                                    smallestPlayerDist = IntDistanceToPlayer(xDir, yDir);
+                                    smallestPlayerDist = IntDistanceToPlayer(x, y);
 
                                     _xDir = i;
                                     _yDir = j;
                                 }
                                 else if (currentDist == dist)
                                 {
-                                    int playerDist = IntDistanceToPlayer(xDir, yDir);
+                                    int playerDist = IntDistanceToPlayer(x, y);
 
                                     if (playerDist < smallestPlayerDist)
                                     {
@@ -141,16 +141,16 @@ namespace PRIVEVIO
                     {
                         if (i * i != j * j) // Is either one, but not both.
                         {
-                            int xDir = gridPosition.x + i;
-                            int yDir = gridPosition.y + j;
+                            int x = gridPosition.x + i;
+                            int y = gridPosition.y + j;
 
                             // Check if there's an open floor at that spot.
-                            if (xDir > -1 && yDir > -1 &&
-                            xDir < GameManager.instance.boardScript.xSize && yDir < GameManager.instance.boardScript.ySize &&
-                            GameManager.instance.boardScript.levelGrid[xDir, yDir] != 0
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[xDir, yDir] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
+                            if (x > -1 && y > -1 &&
+                            x < GameManager.instance.boardScript.xSize && y < GameManager.instance.boardScript.ySize &&
+                            GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
                             {
                                 hasMoved = true;
                                 _xDir = i;
@@ -213,7 +213,7 @@ namespace PRIVEVIO
                             Coord coord = new Coord(gridPosition.x + i, gridPosition.y + j);
                             if (coord.x > -1 && coord.y > -1 && coord.x < GameManager.instance.boardScript.xSize && coord.y < GameManager.instance.boardScript.ySize)
                             {
-                                if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != (BoardManager.TileType)0
+                                if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Empty
                                     && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Wall
                                     && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.PermanentObstacle
                                     && GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] == BoardManager.DamageableTypes.NULL)

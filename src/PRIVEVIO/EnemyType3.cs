@@ -83,18 +83,18 @@ namespace PRIVEVIO
                     {
                         if (i * i != j * j) // Is either one, but not both.
                         {
-                            int xDir = gridPosition.x + i;
-                            int yDir = gridPosition.y + j;
+                            int x = gridPosition.x + i;
+                            int y = gridPosition.y + j;
 
                             // Check if there's an open floor at that spot and if it's a valid target.
-                            if (GameManager.instance.boardScript.levelGrid[xDir, yDir] != 0
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[xDir, yDir] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
+                            if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
                             {
                                 hasMoved = true;
 
-                                int currentDist = IntDistanceToPlayer(xDir, yDir);
+                                int currentDist = IntDistanceToPlayer(x, y);
 
                                 // Check if we're affected by scare scroll. If so, only care about the furthest away tile.
                                 if (inTerrorTurns > -1)
@@ -127,16 +127,16 @@ namespace PRIVEVIO
                     {
                         if (i * i != j * j) // Is either one, but not both.
                         {
-                            int xDir = gridPosition.x + i;
-                            int yDir = gridPosition.y + j;
+                            int x = gridPosition.x + i;
+                            int y = gridPosition.y + j;
 
                             // Check if there's an open floor at that spot.
-                            if (xDir > -1 && yDir > -1 &&
-                            xDir < GameManager.instance.boardScript.xSize && yDir < GameManager.instance.boardScript.ySize &&
-                            GameManager.instance.boardScript.levelGrid[xDir, yDir] != 0
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[xDir, yDir] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[xDir, yDir] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
+                            if (x > -1 && y > -1 &&
+                            x < GameManager.instance.boardScript.xSize && y < GameManager.instance.boardScript.ySize &&
+                            GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL) // If there's an open gridspace for the enemy to move to.
                             {
                                 hasMoved = true;
                                 _xDir = i;
@@ -211,7 +211,7 @@ namespace PRIVEVIO
                             Coord coord = new Coord(gridPosition.x + i, gridPosition.y + j);
                             if (coord.x > -1 && coord.y > -1 && coord.x < GameManager.instance.boardScript.xSize && coord.y < GameManager.instance.boardScript.ySize)
                             {
-                                if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != (BoardManager.TileType)0
+                                if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Empty
                                     && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Wall
                                     && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.PermanentObstacle
                                     && GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] == BoardManager.DamageableTypes.NULL)
@@ -253,7 +253,7 @@ namespace PRIVEVIO
             int dmgReduction = Random.Range(0, defense + 1);
             damage -= dmgReduction;
 
-            GameObject textInfo = (GameObject)Instantiate(GameManager.instance.textAttackInfoPrefab, transform.position, Camera.main.transform.rotation);
+            GameObject textInfo = Instantiate(GameManager.instance.textAttackInfoPrefab, transform.position, Camera.main.transform.rotation);
             TextMesh textMesh = textInfo.GetComponent<TextMesh>();
 
             // Armored enemy ignores dmgs below a certain amount.

@@ -48,17 +48,17 @@ namespace PRIVEVIO
                     {
                         // The offsets are swapped compared with EnemyType5: j (always 0) feeds x
                         // and i feeds y.
-                        int posI = gridPosition.x + j;
-                        int posJ = gridPosition.y + i;
+                        int x = gridPosition.x + j;
+                        int y = gridPosition.y + i;
 
                         // Unchecked indexing. The tile above and below must be inside the grid.
-                        if (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
-                            && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL)
+                        if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL)
                         {
                             dirSelected = true;
-                            int posDistanceToPlayer = IntDistanceToPlayer(posI, posJ);
+                            int posDistanceToPlayer = IntDistanceToPlayer(x, y);
                             if (inTerrorTurns > -1)
                             {
                                 if (posDistanceToPlayer > distance)
@@ -90,13 +90,13 @@ namespace PRIVEVIO
                 {
                     if (i != 0)
                     {
-                        int posI = gridPosition.x + j;
-                        int posJ = gridPosition.y + i;
-                        if ((posI > -1 && posJ > -1) && (posI < GameManager.instance.boardScript.xSize && posJ < GameManager.instance.boardScript.ySize)
-                            && (GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Empty
-                            && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.PermanentObstacle
-                            && GameManager.instance.boardScript.levelGrid[posI, posJ] != BoardManager.TileType.Wall
-                            && GameManager.instance.boardScript.interactablesGrid[posI, posJ] == BoardManager.DamageableTypes.NULL))
+                        int x = gridPosition.x + j;
+                        int y = gridPosition.y + i;
+                        if ((x > -1 && y > -1) && (x < GameManager.instance.boardScript.xSize && y < GameManager.instance.boardScript.ySize)
+                            && (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle
+                            && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall
+                            && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL))
                         {
                             dirSelected = true;
                             horizontalDir = j;

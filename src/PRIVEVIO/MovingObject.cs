@@ -81,8 +81,8 @@ namespace PRIVEVIO
 
 
 
-        private float xRotDir;
-        private float zRotDir;
+        private float targetTiltX;
+        private float targetTiltZ;
         private  bool rotated;
 
         protected virtual void Update()
@@ -96,7 +96,7 @@ namespace PRIVEVIO
                     timeToRotate -= Time.deltaTime;
                     // The wobble eases toward a small random tilt on x and z while keeping the
                     // current yaw, so the facing set by AttemptMove is kept.
-                    visualTransform.localRotation = Quaternion.Lerp(visualTransform.localRotation, Quaternion.Euler(xRotDir, visualTransform.localRotation.eulerAngles.y, zRotDir), Time.deltaTime);
+                    visualTransform.localRotation = Quaternion.Lerp(visualTransform.localRotation, Quaternion.Euler(targetTiltX, visualTransform.localRotation.eulerAngles.y, targetTiltZ), Time.deltaTime);
                 }
                 else
                 {
@@ -104,8 +104,8 @@ namespace PRIVEVIO
                     timeToRotate = Random.Range(0.1f, 0.5f);
                     // The tilt stays within ±2.5 degrees, and a new target is picked every 0.1–0.5
                     // s.
-                    xRotDir = Random.Range(-2.5f, 2.5f);
-                    zRotDir = Random.Range(-2.5f, 2.5f);
+                    targetTiltX = Random.Range(-2.5f, 2.5f);
+                    targetTiltZ = Random.Range(-2.5f, 2.5f);
                 }
             }
             else if (rotated && moving)
