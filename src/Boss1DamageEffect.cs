@@ -81,9 +81,9 @@ public class Boss1DamageEffect : EnemyEffect
                                 GameManager.instance.boardScript.interactablesGrid[gridPosition.x, gridPosition.y] = BoardManager.DamageableTypes.NULL;
                                 enemy.gridPosition = new Coord(newPosition.x, newPosition.y);
                                 GameManager.instance.boardScript.interactablesGrid[enemy.gridPosition.x, enemy.gridPosition.y] = BoardManager.DamageableTypes.ENEMY;
-                                Vector3 offset = new Vector3(enemy.gridPosition.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0,
+                                Vector3 worldPosition = new Vector3(enemy.gridPosition.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0,
                                     enemy.gridPosition.y * GameManager.instance.boardScript.tilesize_InWorldUnits) + GameManager.instance.boardScript.playerOffset;
-                                enemy.transform.position = offset;
+                                enemy.transform.position = worldPosition;
                                 // Lighting is refreshed for the new tile.
                                 enemy.UpdateLighting();
                                 // Stops after the first valid jump; if no direction is open, the

@@ -22,24 +22,24 @@ public class HighwayMonsterDamageEffect : EnemyEffect
                         Coord coord = new Coord(gridPosition.x + i, gridPosition.y + j);
                         if (coord.x > -1 && coord.y > -1 && coord.x < GameManager.instance.boardScript.xSize && coord.y < GameManager.instance.boardScript.ySize)
                         {
-                            // A spawn tile must be in bounds, not tile type 0, not a wall or
+                            // A spawn tile must be in bounds, not empty, not a wall or
                             // permanent obstacle, and hold no damageable; otherwise that side is
                             // skipped, so at most four enemies spawn.
-                            if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != (BoardManager.TileType)0
+                            if (GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Empty
                                 && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.Wall
                                 && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.PermanentObstacle
                                 && GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] == BoardManager.DamageableTypes.NULL)
                             {
-                                GameObject enemy_obj = Instantiate(enemyToSpawn);
-                                enemy_obj.transform.position = new Vector3(coord.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0, coord.y * GameManager.instance.boardScript.tilesize_InWorldUnits) + GameManager.instance.boardScript.enemyOffset;
-                                enemy_obj.transform.parent = GameManager.instance.boardScript.dungeonParent;
+                                GameObject newEnemy = Instantiate(enemyToSpawn);
+                                newEnemy.transform.position = new Vector3(coord.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0, coord.y * GameManager.instance.boardScript.tilesize_InWorldUnits) + GameManager.instance.boardScript.enemyOffset;
+                                newEnemy.transform.parent = GameManager.instance.boardScript.dungeonParent;
 
-                                Enemy script_enemy = enemy_obj.GetComponent<Enemy>();
+                                Enemy newEnemyScript = newEnemy.GetComponent<Enemy>();
                                 // Each spawned enemy takes the next running index, which is then
                                 // bumped so indices stay unique.
-                                script_enemy.enemyIndex = GameManager.instance.numberOfEnemiesSpawned;
+                                newEnemyScript.enemyIndex = GameManager.instance.numberOfEnemiesSpawned;
                                 GameManager.instance.numberOfEnemiesSpawned++;
-                                script_enemy.gridPosition = new Coord(coord.x, coord.y);
+                                newEnemyScript.gridPosition = new Coord(coord.x, coord.y);
                                 // Marking the tile as ENEMY right away stops a later neighbour in
                                 // this loop, or any other spawner, from reusing the tile.
                                 GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] = BoardManager.DamageableTypes.ENEMY;

@@ -66,7 +66,7 @@ namespace PRIVEVIO
         // Returns a random item based on the given item type.
         public Item GetRandomItem(ItemTypes type)
         {
-            Item it = null;
+            Item chosenItem = null;
 
             // If the given item type is a weapon or armor...
             if (type == ItemTypes.WEAPON || type == ItemTypes.ARMOR)
@@ -93,12 +93,12 @@ namespace PRIVEVIO
                 if (Mathf.Abs(item1.weaponRequiredStrength - (10 + GameManager.instance.numberOfPotionsOfStrengthSpawned)) < Mathf.Abs(item2.weaponRequiredStrength - (10 + GameManager.instance.numberOfPotionsOfStrengthSpawned)))
                 {
                     // Return item1.
-                    it = item1;
+                    chosenItem = item1;
                 }
                 else
                 {
                     // Else return item2.
-                    it = item2;
+                    chosenItem = item2;
                 }
             }
             // Otherwise, if the item type is something else, simply get a random item of that type.
@@ -118,16 +118,16 @@ namespace PRIVEVIO
                     }
                 }
                 // Get a random item from the list that was just chosen from.
-                it = items[iList[Utility.RandomChance(pList.ToArray())]];
+                chosenItem = items[iList[Utility.RandomChance(pList.ToArray())]];
                 // Counting spawns rather than drinks lets later weapon and armor picks match the
                 // strength the player could have.
-                if (it.isPotionOfStrength)
+                if (chosenItem.isPotionOfStrength)
                 {
                     GameManager.instance.numberOfPotionsOfStrengthSpawned++;
                 }
             }
 
-            return it;
+            return chosenItem;
         }
 
         /// <summary>
@@ -160,9 +160,9 @@ namespace PRIVEVIO
                             // numberOfBullets holds the inclusive min and max in x and y; int
                             // Random.Range excludes its upper bound, hence the +1. For x=3, y=6
                             // the roll is 3 to 6.
-                            int t = Random.Range((int)item.numberOfBullets.x, (int)item.numberOfBullets.y + 1);
-                            inventory[i].bullets += t;
-                            GameManager.instance.uiManagerScript.AddInfoText(Player.instance.entityName + " salvaged " + t + " rounds of ammo from the " + item.itemName);
+                            int salvagedBullets = Random.Range((int)item.numberOfBullets.x, (int)item.numberOfBullets.y + 1);
+                            inventory[i].bullets += salvagedBullets;
+                            GameManager.instance.uiManagerScript.AddInfoText(Player.instance.entityName + " salvaged " + salvagedBullets + " rounds of ammo from the " + item.itemName);
                             return true;
                         }
                     }
@@ -259,7 +259,7 @@ namespace PRIVEVIO
         public InventoryItem StealRandomItemFromInventory()
         {
             // The shuffle acts on a copy, so the inventory's own order is kept.
-            InventoryItem[] inventoryArr = Utility.ShuffleArray<InventoryItem>(inventory.ToArray(), Random.Range(-2147483647, int.MaxValue));
+            InventoryItem[] inventoryArr = Utility.ShuffleArray<InventoryItem>(inventory.ToArray(), Random.Range(-int.MaxValue, int.MaxValue));
 
             for (int i = 0; i < inventoryArr.Length; i++)
             {

@@ -18,7 +18,7 @@ namespace PRIVEVIO
         /// </summary>
         public override void Activate(Item item)
         {
-            bool foundItem = false;
+            bool foundUnidentifiedItem = false;
 
             // Iterate through list of inventory items, and check if it is a potion or a scroll.
             // If so, check if it has been identified. Only if all items are not identified, do not use item.
@@ -28,12 +28,12 @@ namespace PRIVEVIO
                 {
                     if (!GameManager.instance.itemManagerScript.inventory[i].item.identified)
                     {
-                        foundItem = true;
+                        foundUnidentifiedItem = true;
                     }
                 }
             }
             // If not such item is found, do not consume scroll.
-            if (!foundItem)
+            if (!foundUnidentifiedItem)
             {
                 GameManager.instance.uiManagerScript.AddInfoText("All the items in your inventory are identified. The Scroll was used in vain.");
             }

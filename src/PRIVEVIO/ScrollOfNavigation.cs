@@ -15,7 +15,7 @@ namespace PRIVEVIO
             {
                 for (int y = 0; y < GameManager.instance.boardScript.ySize; y++)
                 {
-                    if (GameManager.instance.boardScript.levelGrid[x, y] != 0)
+                    if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty)
                     {
                         GameManager.instance.visitedTiles[x, y] = true;
                         // foundExit stops a second exit tile from replacing exitCoord, so the

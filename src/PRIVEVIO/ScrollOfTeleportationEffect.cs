@@ -23,7 +23,7 @@ namespace PRIVEVIO
                 {
                     // Allowed tiles are ones that are not empty, not walls, not permanent
                     // obstacles and not occupied.
-                    if (GameManager.instance.boardScript.levelGrid[x, y] != 0 && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle && GameManager.instance.boardScript.interactablesGrid[x, y] == 0)
+                    if (GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Empty && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.Wall && GameManager.instance.boardScript.levelGrid[x, y] != BoardManager.TileType.PermanentObstacle && GameManager.instance.boardScript.interactablesGrid[x, y] == BoardManager.DamageableTypes.NULL)
                     {
                         emptyTiles.Add(new Coord(x, y));
                     }
