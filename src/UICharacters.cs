@@ -86,8 +86,7 @@ public class UICharacters : MonoBehaviour
 		// The hop takes about 0.1 s. sin(πt) peaks at jumpingHeight halfway through.
 		for (float t = 0; t <= 1; t += Time.deltaTime * 10)
 		{
-			Vector3 newPosition = Vector3.Lerp(start, end, t);
-			transform.localPosition = newPosition;
+			transform.localPosition = Vector3.Lerp(start, end, t);
 			visualTransform.localPosition = new Vector3(0, jumpingHeight * Mathf.Sin(Mathf.PI * t), 0);
 			yield return null;
 		}

@@ -15,16 +15,16 @@ namespace PRIVEVIO
 			if (canvasTransform != null)
 			{
 				// track changes to screen ratio and avoid any per-frame allocations
-				float ratio = (float)Screen.width / (float)Screen.height;
+				float ratio = (float)Screen.width / Screen.height;
 				// An exact float compare is enough here, since the ratio only changes when the
 				// screen size does.
 				if (ratio != _prevRatio)
 				{
 					// recalculate canvas size
-					float screenHeight = Camera.main.orthographicSize;
+					float halfViewHeight = Camera.main.orthographicSize;
 					// Sizes the canvas to the ortho camera view, which is twice orthographicSize
 					// tall; size 5 at 16:9 gives about 17.8 by 10.
-					canvasTransform.sizeDelta = new Vector2(screenHeight * 2 * ratio, screenHeight * 2);
+					canvasTransform.sizeDelta = new Vector2(halfViewHeight * 2 * ratio, halfViewHeight * 2);
 
 					_prevRatio = ratio;
 				}

@@ -538,21 +538,21 @@ namespace PRIVEVIO
                             playerPosition.y = y;
                         }
 
-                        float xHolder = (x) * minimapTileSize;
-                        float yHolder = (y) * minimapTileSize;
+                        float posX = (x) * minimapTileSize;
+                        float posY = (y) * minimapTileSize;
 
-                        if (xHolder > maxX)
+                        if (posX > maxX)
                         {
-                            maxX = xHolder;
+                            maxX = posX;
                         }
-                        if (yHolder > maxY)
+                        if (posY > maxY)
                         {
-                            maxY = yHolder;
+                            maxY = posY;
                         }
                         
                         bool isWall = GameManager.instance.boardScript.levelGrid[x, y] == BoardManager.TileType.Wall || GameManager.instance.boardScript.levelGrid[x, y] == BoardManager.TileType.PermanentObstacle;
 
-                        GameObject tileClone = Instantiate(!isWall ? minimap_GroundTilePrefab : minimap_WallTilePrefab, new Vector3(xHolder, yHolder, 0f), Quaternion.identity);
+                        GameObject tileClone = Instantiate(!isWall ? minimap_GroundTilePrefab : minimap_WallTilePrefab, new Vector3(posX, posY, 0f), Quaternion.identity);
                         if (GameManager.instance.boardScript.levelGrid[x, y] == BoardManager.TileType.Entrance)
                         {
                             tileClone.GetComponent<Image>().color = startTileMinimapColor;
