@@ -209,14 +209,14 @@ namespace PRIVEVIO
                                     && GameManager.instance.boardScript.levelGrid[coord.x, coord.y] != BoardManager.TileType.PermanentObstacle
                                     && GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] == BoardManager.DamageableTypes.NULL)
                                 {
-                                    GameObject enemy_obj = Instantiate(spawnEnemyOnDeathPrefab);
-                                    enemy_obj.transform.position = new Vector3(coord.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0, coord.y * GameManager.instance.boardScript.tilesize_InWorldUnits) + GameManager.instance.boardScript.enemyOffset;
-                                    enemy_obj.transform.parent = GameManager.instance.boardScript.dungeonParent;
+                                    GameObject newEnemy = Instantiate(spawnEnemyOnDeathPrefab);
+                                    newEnemy.transform.position = new Vector3(coord.x * GameManager.instance.boardScript.tilesize_InWorldUnits, 0, coord.y * GameManager.instance.boardScript.tilesize_InWorldUnits) + GameManager.instance.boardScript.enemyOffset;
+                                    newEnemy.transform.parent = GameManager.instance.boardScript.dungeonParent;
 
-                                    Enemy script_enemy = enemy_obj.GetComponent<Enemy>();
-                                    script_enemy.enemyIndex = GameManager.instance.numberOfEnemiesSpawned;
+                                    Enemy newEnemyScript = newEnemy.GetComponent<Enemy>();
+                                    newEnemyScript.enemyIndex = GameManager.instance.numberOfEnemiesSpawned;
                                     GameManager.instance.numberOfEnemiesSpawned++;
-                                    script_enemy.gridPosition = new Coord(coord.x, coord.y);
+                                    newEnemyScript.gridPosition = new Coord(coord.x, coord.y);
                                     GameManager.instance.boardScript.interactablesGrid[coord.x, coord.y] = BoardManager.DamageableTypes.ENEMY;
                                 }
                             }
